@@ -1,0 +1,7 @@
+using UnityEngine.Networking;
+using UnityEngine;
+
+public class ForceSendTransformOnClientMessage : MessageBase
+{
+
+}

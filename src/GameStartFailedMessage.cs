@@ -1,0 +1,15 @@
+using UnityEngine.Networking;
+using Rallaren;
+
+public class GameStartFailedMessage : MessageBase
+{
+    public enum FailType
+    {
+        None = 0,
+        NotExistFlock,
+        FullFlock,
+        MasterNotFound,
+        SpeedHack
+    }
+    public FailType failType;
+}

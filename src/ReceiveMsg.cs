@@ -1,0 +1,50 @@
+using Rallaren;
+using UnityEngine;
+using UnityEngine.Networking;
+
+public class GameConnectedMessage : MessageBase
+{
+    public string playerSessionId;
+}
+
+public class GetFlockList : MessageBase
+{
+    public PlayerAnimalType animalType;
+}
+
+public class StartFlockMasterMessage : MessageBase
+{
+    public PlayerAnimalType animalType;
+    public string nickName;
+    public int skinIndex;
+    public string flockName;
+    public string flockPassword;
+    public int[] skillTypes;
+}
+
+public class StartFlockMemberMessage : MessageBase
+{
+    public PlayerAnimalType animalType;
+    public string nickName;
+    public int skinIndex;
+    public int selectedFlockSerial;
+    public int startLevel;
+    public int[] skillTypes;
+}
+
+public partial class NpcToPlayerHitMessage : MessageBase
+{
+}
+
+public partial class NpcOnTriggerMessage : MessageBase
+{
+    public int hash;
+}
+
+public class GetMemberListMessage : MessageBase
+{
+}
+
+public partial class ForceSendTransformMessage : MessageBase
+{
+}
