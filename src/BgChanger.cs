@@ -4,6 +4,8 @@ using UnityEngine;
 public partial class BgChanger : MonoBehaviour
 {
     public static bool isMorning = false;
+    public GameObject morningBg;
+    public GameObject nightBg;
 
 	private void Start ()
 	{

@@ -21,7 +21,7 @@ public class Cheat : NetworkBehaviour {
         }
 
         if(Input.GetKeyDown(KeyCode.Keypad1)) {
-            CmdAttackPowerUp();
+            CallCmdAttackPowerUp();
 
             // The kill log and point popup are local display tests only and are not sent to the
             // server.
@@ -43,20 +43,20 @@ public class Cheat : NetworkBehaviour {
         if(Input.GetKeyDown(KeyCode.Keypad2)) {
             var curLevel = GetComponent<PlayerInfo>().level;
             // From level 1, +10 goes to 10 instead of 11, so levels stay on multiples of ten.
-            CmdSetLevel(curLevel == 1 ? 10 : curLevel + 10);
+            CallCmdSetLevel(curLevel == 1 ? 10 : curLevel + 10);
         }
         if(Input.GetKeyDown(KeyCode.Keypad3)) {
             // The lower bound is not checked here; the level value is passed straight to
             // PlayerInfo.SetLevel.
-            CmdSetLevel(GetComponent<PlayerInfo>().level - 10);
+            CallCmdSetLevel(GetComponent<PlayerInfo>().level - 10);
         }
         if(Input.GetKeyDown(KeyCode.Keypad5)) {
             var curLevel = GetComponent<PlayerInfo>().level;
-            CmdSetLevel(curLevel + 1);
+            CallCmdSetLevel(curLevel + 1);
         }
         if(Input.GetKeyDown(KeyCode.Keypad6)) {
             var curLevel = GetComponent<PlayerInfo>().level;
-            CmdSetLevel(curLevel - 1);
+            CallCmdSetLevel(curLevel - 1);
         }
     }
     [Command]
@@ -72,5 +72,11 @@ public class Cheat : NetworkBehaviour {
             return;
         }
         GetComponent<PlayerInfo>().SetLevel(newLevel);
+    }
+    public void CallCmdAttackPowerUp() {
+        SendCommandByName("CmdAttackPowerUp");
+    }
+    public void CallCmdSetLevel(int newLevel) {
+        SendCommandByName("CmdSetLevel", newLevel);
     }
 }

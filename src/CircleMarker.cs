@@ -10,6 +10,7 @@ public partial class CircleMarker : MonoBehaviour, IPointerDownHandler {
     PingType pingType;
     Camera mainCamera;
     Transform trans, targetTrans;
+    GameObject target;
     PopupScaler scaler = new PopupScaler();
     void Awake() {
         trans = transform;

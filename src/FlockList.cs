@@ -174,7 +174,7 @@ public class FlockList
             {
                 // 무리장 재선출
                 flock.ElectMaster();
-                GameModeOnServer gameMode = (GameModeOnServer)Get.GameModeOnServer();
+                GameMode gameMode = Get.GameModeOnServer();
                 gameMode.SendMemberList(player);
             }
         }

@@ -24,6 +24,8 @@ public partial class GameMode : NetworkBehaviour
 	public FlockList flockList = new FlockList ();
 	private List<NpcFlock> npcFlocks = new List<NpcFlock> ();
 	private NpcFlock goldenRabbitFlock;
+	private GameObject[] defenceAreas;
+	private GameObject[] attackAreas;
 	private int playerZeroContinueCount;
 	public bool isGameSessionStarted;
 	private System.DateTime lastRankUpdateTime = System.DateTime.Now;

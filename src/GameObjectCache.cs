@@ -5,6 +5,8 @@ public class GameObjectCache : MonoBehaviour
 {
     public static GameObjectCache instance;
 
+    public GameObject mainCanvas, mainCamera, gameController;
+    public GameObject[] caves, buttons, purchaseButtons;
     private List<GameObject>[] objectLists = new List<GameObject>[(int)ObjectListType.Num];
 
     void Awake()

@@ -19,6 +19,7 @@ public partial class GameOver : MonoBehaviour {
     public Text scoreText;
     public Text levelJumpText;
     public Text exitButtonText;
+    public GameObject exitButtion;
 
     private Util.PopupScaler scaler = new Util.PopupScaler();
 

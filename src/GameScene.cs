@@ -27,9 +27,12 @@ public partial class GameScene : MonoBehaviour {
     public int latency;
     public Material morningSkyBox;
     public Material nightSkyBox;
-    public Button pingButton;
+    public UnityEngine.UI.Button pingButton;
     public Image pingDimmed;
     public FlexibleJoystick joystick;
+    public GameObject pingMarkers;
+    public GameObject zoomButton;
+    public GameObject terrainProps;
     int latencyoutCount = 0;
     /// <summary>
     /// Starting one term in the past lets the first latency check run as soon as Time.time passes
@@ -40,10 +43,18 @@ public partial class GameScene : MonoBehaviour {
     Transform pingTrans;
     Dictionary<int, float> attackLinkMap = new Dictionary<int, float>();
 
+    GameObject circleMarkerPrefab;
+    Vector3 circleMarkerPosition;
     Quaternion circleMarkerRotatoin;
+    GameObject pingArrowPrefab;
+    Vector3 pingArrowPosition;
     Quaternion pingArrowRotation;
+    GameObject chatButtonPrefab;
+    GameObject markerPrefab;
+    GameObject optionsPrefab;
 
     TipType tipType;
+    GameObject tip;
     KillLog killLog;
     bool isAdShowed = false;
     DateTime lastPauseTime;
@@ -237,6 +248,7 @@ public partial class GameScene : MonoBehaviour {
         GameObjectCache.instance.gameController.SetActive(true);
 
         AudioManager2.instance.PlaySoundEffect(ResourceStorage.SoundEffectType.Player_LocalCreate, Vector3.zero);
+        Util.Analytics.StartGame(PlayerInfo.local.animalType, PlayerInfo.local.skinIndex);
 
         // The start level is sent before NeedLevelDown is cleared. The flag is raised on quit or
         // on a long pause, and cleared here once a new player exists.
@@ -458,6 +470,7 @@ public partial class GameScene : MonoBehaviour {
         GameObjectCache.instance.gameController.SetActive(false);
 
         PlayerInfo player = PlayerInfo.local;
+        Util.Analytics.EndGame(player.level, player.scoreInfo, player.killInfo, player.animalType, attackerType, false);
         GameObject originalGo = (GameObject)Resources.Load(StringConstants.UiGameOver);
 
         GameObject go = Instantiate<GameObject>(originalGo, GameObjectCache.instance.mainCanvas.transform);

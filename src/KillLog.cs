@@ -13,6 +13,8 @@ public partial class KillLog : MonoBehaviour {
   private bool isRemoveWaiting = false;
   private float animationEndTime = 0.0f;
   private Transform trans;
+  private Vector3 orgPosition;
+  private Vector3 startPosition;
 
   private void Start() {
     Initialize();

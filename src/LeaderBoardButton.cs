@@ -6,6 +6,8 @@ public partial class LeaderBoardButton : MonoBehaviour, IPointerDownHandler, IPo
 
   public Image dimmed;
 
+  private GameObject leaderBoardPrefab;
+  private Vector3 boardPosition;
   private Quaternion boardRotation;
 
   private void Start() {

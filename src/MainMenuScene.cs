@@ -24,6 +24,8 @@ public partial class MainMenuScene : MonoBehaviour {
   public Text rankingText;
   public Text purchaseRestoreText;
   public Text adsRewardText;
+  public GameObject exitButton;
+  public GameObject restoreButton;
 
   private int executionCount;
 

@@ -18,6 +18,7 @@ public class Meat : NetworkBehaviour
     private int lifeTime = 0;
     [SyncVar]
     public bool isGoldenMeat = false;
+    public bool NetworkisGoldenMeat { get { return isGoldenMeat; } set { isGoldenMeat = value; } }
     private Transform trans = null;
     private float orgHudRootScale = 0f;
     private float orgScale = 0f;

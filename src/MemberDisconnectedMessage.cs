@@ -3,4 +3,5 @@ using UnityEngine;
 
 public partial class MemberDisconnectedMessage : MessageBase
 {
+    public GameObject member;
 }

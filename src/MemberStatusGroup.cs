@@ -11,6 +11,8 @@ public partial class MemberStatusGroup : MonoBehaviour {
   public Image flockMasterStarImage;
 
   private Dictionary<int, MemberStatus> items = new Dictionary<int, MemberStatus>();
+  private GameObject memberStatusPrefab;
+  private Vector3 statusPosition;
   private Quaternion statusRotation;
 
   private bool isFirstOnMemberList = true;

@@ -5,6 +5,9 @@ using Util;
 public partial class MessageBox : MonoBehaviour {
   public Text text;
   public Text title;
+  public GameObject okButton;
+  public GameObject noButton;
+  public GameObject checkButton;
   public bool needDimmedDestroy = false;
 
   public System.Action okCallback;

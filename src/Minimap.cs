@@ -51,6 +51,8 @@ public partial class Minimap : MonoBehaviour, IPointerDownHandler {
     }
 
     private const float arrowRotationSpeed = 4;
+    private GameObject arrowPrefab, pingPrefab;
+    private Vector3 arrowPosition, pingPosition;
     private Quaternion arrowRotation, pingRotation;
 
     private Util.PopupScaler scaler = new Util.PopupScaler();
@@ -98,7 +100,7 @@ public partial class Minimap : MonoBehaviour, IPointerDownHandler {
 
     public Dictionary<int, Transform> arrows = new Dictionary<int, Transform>();
     private Dictionary<int, float> traceDegrees = new Dictionary<int, float>();
-    private static Vector3 defaultArrowDirection = new Vector3(0, -1, 0);
+    public static Vector3 defaultArrowDirection = new Vector3(0, -1, 0);
 
 
     public bool IsExistArrow(int playerSerial) {

@@ -37,6 +37,7 @@ public class MyIStoreListener : IStoreListener
 
         if (IAP.purchaseEventReceivcer != null)
         {
+            Util.Analytics.Purchase(IAP.purchaseEventReceivcer.purchaseType);
             IAP.purchaseEventReceivcer.OnPurchased();
             IAP.purchaseEventReceivcer = null;
         }

@@ -154,6 +154,11 @@ public class NpcHit : NetworkBehaviour
         animator.SetTrigger(hash);
     }
 
+    public void CallRpcOnTrigger(int hash)
+    {
+        SendRpcByName("RpcOnTrigger", hash);
+    }
+
     public void OnAttackStart()
     {
         // The sound plays only on clients, because a dedicated server has no audio.

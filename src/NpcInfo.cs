@@ -14,6 +14,7 @@ public partial class NpcInfo : NetworkBehaviour {
     public Transform hudRootTrans;
     public MeshRenderer circleRenderer;
     public Canvas hudCanvas;
+    public GameObject meshRoot;
 
     [SyncVar]
     public NpcAnimalType animalType = NpcAnimalType.Rabbit;             ///< 종류
@@ -31,6 +32,9 @@ public partial class NpcInfo : NetworkBehaviour {
     public NpcFlock flock = null;                                       ///< Npc 무리
     private Transform trans = null;                                     ///< this.transform 캐쉬
     private float orgHudRootScale = 0f;                                 ///< 원래 HudRootTrans의 스케일
+    private GameObject goldenRabbitAuraEffect = null;
+    private Vector3 halfHeight;
+    private Vector3 deltaScale;
     
     private void Awake() {
         trans = transform;
@@ -132,9 +136,9 @@ public partial class NpcInfo : NetworkBehaviour {
         // Environmental damage has no attacker, so the default effect for PlayerAnimalType.None is
         // used.
         if(attackerInfo == null) {
-            RpcOnDamage(attackPower, PlayerAnimalType.None, 0);
+            CallRpcOnDamage(attackPower, PlayerAnimalType.None, 0);
         } else {
-            RpcOnDamage(attackPower, attackerInfo.animalType, attackerInfo.skinIndex);
+            CallRpcOnDamage(attackPower, attackerInfo.animalType, attackerInfo.skinIndex);
         }
     }
     [ClientRpc]
@@ -146,6 +150,9 @@ public partial class NpcInfo : NetworkBehaviour {
         var attackEffect = ResourceStorage.instance.GetAttackEffect(attackerType, attackerSkinIndex);
         ResourceStorage.instance.PlayEffect(attackEffect, trans.position + halfHeight, Quaternion.identity, deltaScale, ResourceStorage.EffectType.Attack); // hit effect
         AudioManager2.instance.PlaySoundEffect(ResourceStorage.SoundEffectType.Hit, trans.position);        // hit sound
+    }
+    public void CallRpcOnDamage(int damage, PlayerAnimalType attackerType, int attackerSkinIndex) {
+        SendRpcByName("RpcOnDamage", damage, attackerType, attackerSkinIndex);
     }
     public bool IsDead() {
         return (hp <= 0);
@@ -221,6 +228,9 @@ public partial class NpcInfo : NetworkBehaviour {
     public void RpcOnMeatPopupTiming() {
         CalcEffectVariables();
         ResourceStorage.instance.PlayEffect(ResourceStorage.instance.meatPopupStartEffect, transform.position + halfHeight, Quaternion.identity, deltaScale, ResourceStorage.EffectType.Meat);
+    }
+    public void CallRpcOnMeatPopupTiming() {
+        SendRpcByName("RpcOnMeatPopupTiming");
     }
     /// 그림자 설정
     public void SettingShadow() {

@@ -150,7 +150,7 @@ public class NpcMove : NetworkBehaviour
         // deadAnimationCount.
         Util.Animation.SetParamInt(animator, AnimatorParamHash.deadAction, UnityEngine.Random.Range(1, Rallaren.Constants.deadAnimationCount + 1));
         GetComponent<MyNetworkAnimator>().SetTrigger(AnimatorParamHash.dead);
-        RpcOnDead();
+        CallRpcOnDead();
     }
 
     [ClientRpc]
@@ -177,6 +177,11 @@ public class NpcMove : NetworkBehaviour
 
         charController.enabled = false;
         agent.enabled = false;
+    }
+
+    public void CallRpcOnDead()
+    {
+        SendRpcByName("RpcOnDead");
     }
 
     public void SetDestination(Vector3 position)

@@ -18,6 +18,8 @@ public partial class Options : MonoBehaviour {
 
     public ToggleGroup joystickToggleGroup;
 
+    public GameObject gameExitButton;
+
 
     public Text titleText, languageText, graphicsText, soundSetText, soundEffectText, bgmText, tutoText, guideText, volumeText, joystickText, gameExitText;
 

@@ -57,7 +57,7 @@ public class PasswordChecker : MonoBehaviour
 			return;
 		}
 
-		FlockChoice.instance.OnClickedJoinBtn(flockListItem, secretMode:false);
+		FlockChoice.instance.OnClickedJoinBtn(flockListItem, needPasswordCheck:false);
 
 		OnClickedCloseBtn();
 	}

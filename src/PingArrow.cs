@@ -12,6 +12,7 @@ public partial class PingArrow : MonoBehaviour
 	static float targetCircleDistance;
 	static float arrowVisibleSqrDistance;
 	static float targetFindTerm;
+	static Vector3 pingMarkerDistance;
 
 	public Image arrowImage;
 	public Image IconImage;
@@ -30,6 +31,8 @@ public partial class PingArrow : MonoBehaviour
 	Transform pingTargetTrans;
 	Transform pingTargetPingTrans;
 	Transform trans;
+	GameObject pingMarkerPrefab;
+	Vector3 pingMarkerPosition;
 	Quaternion pingMarkerRotation;
 	Util.PopupScaler scaler = new Util.PopupScaler();
 

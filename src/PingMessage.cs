@@ -6,4 +6,7 @@ public partial class PingMessage : MessageBase
 {
     public PingType pingType;
     public int targetSerial;
+    public GameObject sendPlayer;
+    public GameObject target;
+    public Vector3 pingPosition;
 }

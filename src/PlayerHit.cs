@@ -199,6 +199,10 @@ public partial class PlayerHit : NetworkBehaviour {
 		}
 	}
 
+	public void CallCmdOnHitBomb (GameObject attacker, GameObject defender, Vector3 defenderPositionOnClient) {
+		SendCommandByName ("CmdOnHitBomb", attacker, defender, defenderPositionOnClient);
+	}
+
 	[Command]
 	public void CmdOnHitServerSide (GameObject attacker, GameObject defender, int lastAttackId_, Vector3 defenderPositionOnClient) {
 		if (attacker == null || defender == null) {
@@ -346,6 +350,10 @@ public partial class PlayerHit : NetworkBehaviour {
 		} else {
 			ProcessNpcDamage (attackerPlayerInfo, defenderNpcInfo, attackPower);
 		}
+	}
+
+	public void CallCmdOnHitServerSide (GameObject attacker, GameObject defender, int lastAttackId_, Vector3 defenderPositionOnClient) {
+		SendCommandByName ("CmdOnHitServerSide", attacker, defender, lastAttackId_, defenderPositionOnClient);
 	}
 
 	private IEnumerator OnForcedExit (PlayerInfo attacker) {

@@ -29,6 +29,8 @@ public partial class PlayerHud : MonoBehaviour
     private Transform faceCameraTrans;
     private Transform trans;
 
+    private GameObject chatPrefab;
+    private Vector3 chatPosition;
     private Quaternion chatRotation;
 
     private Color levelTextOrgColor;

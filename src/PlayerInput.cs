@@ -234,7 +234,7 @@ public class PlayerInput : NetworkBehaviour
         if (Mathf.Abs((animator.speed - newAniSpeed)) > 0.01f)
         {
             animator.speed = newAniSpeed;
-            playerInfo.CmdSetAnimatorSpeed(newAniSpeed);
+            playerInfo.CallCmdSetAnimatorSpeed(newAniSpeed);
         }
     }
 
@@ -286,7 +286,7 @@ public class PlayerInput : NetworkBehaviour
     {
         isDashing = true;
 
-        CmdSetDash(isDashing);
+        CallCmdSetDash(isDashing);
         SetDashEffect(isDashing);
     }
 
@@ -294,7 +294,7 @@ public class PlayerInput : NetworkBehaviour
     {
         isDashing = false;
 
-        CmdSetDash(isDashing);
+        CallCmdSetDash(isDashing);
         SetDashEffect(isDashing);
     }
 
@@ -310,6 +310,11 @@ public class PlayerInput : NetworkBehaviour
         {
             lastDashEndTime = System.DateTime.Now;
         }
+    }
+
+    public void CallCmdSetDash(bool isDashing_)
+    {
+        SendCommandByName("CmdSetDash", isDashing_);
     }
 
     /// <summary>
@@ -593,14 +598,19 @@ public class PlayerInput : NetworkBehaviour
         {
             animator.SetTrigger(hash);
         }
-        CmdOnTrigger(hash);
+        CallCmdOnTrigger(hash);
     }
 
     [Command]
     public void CmdOnTrigger(int hash)
     {
         animator.SetTrigger(hash);
-        RpcOnTrigger(hash);
+        CallRpcOnTrigger(hash);
+    }
+
+    public void CallCmdOnTrigger(int hash)
+    {
+        SendCommandByName("CmdOnTrigger", hash);
     }
 
     [ClientRpc]
@@ -613,6 +623,11 @@ public class PlayerInput : NetworkBehaviour
         }
 
         animator.SetTrigger(hash);
+    }
+
+    public void CallRpcOnTrigger(int hash)
+    {
+        SendRpcByName("RpcOnTrigger", hash);
     }
 
     public void TryResetInput()

@@ -51,7 +51,7 @@ public class PlayerSocial : NetworkBehaviour
         if (isLocalPlayer)
         {
             // 채팅 메시지 표시 ==> CmdPopupChat() ==> RpcOnPopupChat()
-            CmdPopupChat((char)chatIndex);
+            CallCmdPopupChat((char)chatIndex);
         }
     }
 
@@ -66,7 +66,7 @@ public class PlayerSocial : NetworkBehaviour
     public void CmdPopupChat(char chatIndex)
     {
         // [Server ==> Client] 채팅 메시지 표시
-        RpcOnPopupChat(chatIndex);
+        CallRpcOnPopupChat(chatIndex);
     }
 
     //------------------------------------------------------------
@@ -81,5 +81,15 @@ public class PlayerSocial : NetworkBehaviour
     {
         // 채팅 메시지 표시
         hud.PopupChat(chatIndex);
+    }
+
+    public void CallCmdPopupChat(char chatIndex)
+    {
+        SendCommandByName("CmdPopupChat", chatIndex);
+    }
+
+    public void CallRpcOnPopupChat(char chatIndex)
+    {
+        SendRpcByName("RpcOnPopupChat", chatIndex);
     }
 }

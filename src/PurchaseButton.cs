@@ -6,7 +6,7 @@ public class PurchaseButton : MonoBehaviour
 {
 	public PurchaseType purchaseType;
 	public Image buttonDimmedImage, priceDimmedImage, comfirmImage;
-	public Button button;
+	public UnityEngine.UI.Button button;
 
 
 	#region MonoBehaviourPun Override

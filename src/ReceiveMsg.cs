@@ -34,10 +34,13 @@ public class StartFlockMemberMessage : MessageBase
 
 public partial class NpcToPlayerHitMessage : MessageBase
 {
+    public GameObject attacker;
+    public GameObject defender;
 }
 
 public partial class NpcOnTriggerMessage : MessageBase
 {
+    public GameObject npc;
     public int hash;
 }
 
@@ -47,4 +50,5 @@ public class GetMemberListMessage : MessageBase
 
 public partial class ForceSendTransformMessage : MessageBase
 {
+    public GameObject animal;
 }

@@ -145,6 +145,16 @@ public partial class ResourceStorage : MonoBehaviour {
 	public                                    AudioClip                         killLogAudio;                                               //사운드 이펙트
 	public                                    AudioClip                         suicideBombAudio;                                           //사운드 이펙트
 
+	public                                    GameObject[]                      tigerAttackEffects;
+	public                                    GameObject[]                      wolfAttackEffects;
+	public                                    GameObject[]                      bearAttackEffects;
+	public                                    GameObject                        npcAttackEffect;
+	public                                    GameObject                        playerLandingEffect;
+	public                                    GameObject                        bombEffect;
+	public                                    GameObject                        goldenRabbitAuraEffect;
+	public                                    GameObject                        meatPopupStartEffect;
+	public                                    GameObject                        meatLandingEffect;
+
 	/// <summary>
 	/// Keyed by the prefab's GetInstanceID, holding the despawn delay for that prefab.
 	/// </summary>

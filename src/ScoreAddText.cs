@@ -12,6 +12,7 @@ public partial class ScoreAddText : MonoBehaviour
 	Text text;
 	Transform trans;
 	float startTime;
+	Vector3 orgPosition;
 
 
 	#region MonoBehaviourPun Override

@@ -25,4 +25,5 @@ public partial class KillLogMessage : MessageBase
     public string attackerName;
     public int defenderLevel;
     public string defenderName;
+    public Vector3 defenderPosition;
 }

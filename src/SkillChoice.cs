@@ -12,6 +12,7 @@ public partial class SkillChoice : MonoBehaviour
 	public Image[] slotLockImages;
 	public Text[] skillNameTexts;
 	public SkillItem[] skillItems;
+	public GameObject[] removeButtons;
 	public Scrollbar scrollBar;
 	public ScrollRect scrollRect;
 

@@ -11,6 +11,7 @@ public partial class SkillItem : MonoBehaviour
 	public Image skillIconImage;
 	public Text freeSkillText;
 	public Text skillUnlockText;
+	public GameObject selectButtonObject;
 
 	public bool isFreeSkill;
 

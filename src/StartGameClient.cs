@@ -18,6 +18,7 @@ public class StartGameClient : MonoBehaviour
     private bool isUpdating;
 
     public string getRegionsApiEndPoint = "https://regions-api.example/regions";
+    public string ipv6ServerAddress = "203.0.113.10";
 
     /// <summary>
     /// Keyed by ping time in milliseconds, so two regions with the same time keep only the first
@@ -46,7 +47,7 @@ public class StartGameClient : MonoBehaviour
         MyNetworkManager.instance.nickName = nickName;
 
         // On IPv6-only networks the region lookup and pinging are skipped, and the client connects
-        // to a fixed address once the notice box is accepted.
+        // to ipv6ServerAddress once the notice box is accepted.
         if (Util.Check.IsIPv6Network())
         {
             Util.UI.PopupMessageBox(GameObjectCache.instance.mainCanvas, StringConstants.GetUserString("IPV6Notice"), () => { StartAsIPV6(); }, null, string.Empty);
@@ -59,7 +60,7 @@ public class StartGameClient : MonoBehaviour
 
     private void StartAsIPV6()
     {
-        MyNetworkManager.instance.networkAddress = "203.0.113.10";
+        MyNetworkManager.instance.networkAddress = ipv6ServerAddress;
         // Random.Range with ints excludes the upper bound, so the port is 7777 or 7778.
         MyNetworkManager.instance.networkPort = Random.Range(7777,7779);
         MyNetworkManager.instance.playerSessionId = Random.Range(0, int.MaxValue).ToString();

@@ -9,12 +9,12 @@ using UnityEngine.UI;
 public class Store : MonoBehaviour
 {
     #region Fields
-    public Button[] buttons;
+    public UnityEngine.UI.Button[] buttons;
     public Image[] lockImages;
     public Text[] priceTexts;
     public Image[] priceImages;
     public Text[] skinNameTexts;
-    public Button[] skillButtons;
+    public UnityEngine.UI.Button[] skillButtons;
     public Image[] skillLockImages;
     public Text[] skillPriceTexts;
     public Image[] skillPriceImages;

@@ -14,6 +14,9 @@ public partial class Throwable : NetworkBehaviour
 
     public SphereCollider sphere; //충돌체
     public MeshRenderer meshRenderer;
+    public GameObject mesh;
+    public GameObject hud;
+    public GameObject circle;
 
     [SyncVar(hook = "OnIsCircleOn")]
     public bool isCircleOn;
@@ -22,6 +25,7 @@ public partial class Throwable : NetworkBehaviour
 
     private bool isThrowing = false; //포물선 운동 중?
     private float nowYDegree;
+    private Vector3 velocity;
     private Transform trans;
     private Transform meshTrans;
 
@@ -86,7 +90,7 @@ public partial class Throwable : NetworkBehaviour
 
         isVisible = true;
 
-        RpcMeatPop();
+        CallRpcMeatPop();
     }
 
     void Update()
@@ -132,7 +136,7 @@ public partial class Throwable : NetworkBehaviour
                     isThrowing = false;
                     isCircleOn = true;
 
-                    RpcMeatLanding();
+                    CallRpcMeatLanding();
                 }
 
                 // This also writes the snapped landing position on the frame the food lands.
@@ -220,5 +224,15 @@ public partial class Throwable : NetworkBehaviour
 
         AudioManager2.instance.PlaySoundEffect(ResourceStorage.SoundEffectType.Meat_Landing, trans.position);
 
+    }
+
+    public void CallRpcMeatPop()
+    {
+        SendRpcByName("RpcMeatPop");
+    }
+
+    public void CallRpcMeatLanding()
+    {
+        SendRpcByName("RpcMeatLanding");
     }
 }

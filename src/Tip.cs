@@ -17,6 +17,10 @@ public partial class Tip : MonoBehaviour
     public Toggle zoom;
     public Image pannel;
     public RectTransform rectTrans;
+    public GameObject upButton;
+    public GameObject countPanel;
+    public GameObject downButton;
+    public GameObject zoomObject;
 
     private Transform trans;
     private TipType tipType;

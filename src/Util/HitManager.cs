@@ -9,6 +9,8 @@ public partial class HitManager
 {
 	private static HitManager instance;
 
+	private List<Tuple<GameObject, GameObject, DateTime>> hitList;
+
 	private float garbageCheckPeriod;
 	private float elapsedTime;
 

@@ -9,7 +9,6 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using Lean.Pool;
 using Rallaren;
-using HoneyTween;
 using Random = UnityEngine.Random;
 
 namespace Util
@@ -39,7 +38,7 @@ namespace Util
             
         }
 
-        public void Start(Transform target_, float startScale_, float endScale_, System.Action doneCallback_ = null)
+        public void Start(Transform target_, float startScale_ = 0f, float endScale_ = 1f, System.Action doneCallback_ = null)
         {
             target = target_;
             startScale = startScale_;
@@ -64,7 +63,7 @@ namespace Util
             target.localScale = new Vector3(startScale, startScale, 0);
         }
 
-        public void Reverse(bool isDestroyWhenReversed_, bool isDespawn_)
+        public void Reverse(bool destroyWhenDone = true, bool isDespawn_ = true)
         {
             // A second Reverse is ignored, so the first call's destroy or despawn choice holds.
             if (isReseve)
@@ -72,7 +71,7 @@ namespace Util
 
             // Reversing before the pop-up has finished removes it at once instead of shrinking it.
             // A finished pop-up shrinks back first.
-            if (target != null && !isDone && isDestroyWhenReversed_)
+            if (target != null && !isDone && destroyWhenDone)
             {
                 if(isDespawn_)
                 {
@@ -89,7 +88,7 @@ namespace Util
 
             isReseve = true;
 
-            isDestroyWhenReversed = isDestroyWhenReversed_;
+            isDestroyWhenReversed = destroyWhenDone;
             isDespawn = isDespawn_;
         }
 
@@ -293,6 +292,8 @@ namespace Util
 
     public partial class Get
     {
+        static GameObject               localPlayer;
+
         public static void ResetOnClient()
         {
             localPlayer = null;
@@ -377,7 +378,7 @@ namespace Util
         /// The server uses fixed values. The client takes them from ClientConfig, so
         /// server-supplied JSON can tune client channels and thresholds.
         /// </summary>
-        public static ConnectionConfig NetworkConnectionConfig(bool isServer)
+        public static ConnectionConfig NetworkConnectionConfig(bool isServer = false)
         {
             ConnectionConfig            config      = new ConnectionConfig();
 
@@ -562,6 +563,12 @@ namespace Util
 
     public partial class UI
     {
+        public static GameObject        dimmed;
+        public static GameObject        progress;
+        static GameObject               dimmedPrefab;
+        static GameObject               progressPrefab;
+        static GameObject               messageBoxPrefab;
+
         public static void AttachDimmed(GameObject canvas)
         {
             // Only one dim overlay exists at a time. Bots never show UI.

@@ -1,0 +1,5 @@
+public enum BooleanType
+{
+	False = 0,
+	True = 1
+}

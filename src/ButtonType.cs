@@ -1,0 +1,9 @@
+public enum ButtonType
+{
+	Dash,
+	Attack,
+	Jump,
+	Action,
+	Chat,
+	Ping
+}

@@ -1,0 +1,6 @@
+public enum GraphicsQualityType
+{
+	High = 0,
+	Medium = 1,
+	Low = 2
+}

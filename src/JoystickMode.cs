@@ -1,0 +1,5 @@
+public enum JoystickMode
+{
+	Flexible = 0,
+	Fixed = 1
+}

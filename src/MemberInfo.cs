@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MemberInfo
+{
+	public GameObject player;
+	public int colorIndex;
+}

@@ -1,0 +1,4 @@
+public class MsgType : UnityEngine.Networking.MsgType
+{
+	public const short Ping = 51;
+}

@@ -1,0 +1,6 @@
+public enum NpcFlockType
+{
+	animal,
+	Defence,
+	Attack
+}

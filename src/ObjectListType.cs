@@ -1,0 +1,8 @@
+public enum ObjectListType
+{
+	Player,
+	Npc,
+	Meat,
+	PingArrow,
+	Num
+}

@@ -1,0 +1,7 @@
+public class Protocols
+{
+	public enum RemoteAction : short
+	{
+		AttackLink = 1066
+	}
+}

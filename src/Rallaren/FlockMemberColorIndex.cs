@@ -1,0 +1,12 @@
+namespace Rallaren
+{
+	public enum FlockMemberColorIndex
+	{
+		Magenta,
+		Yellow,
+		Green,
+		Cyan,
+		Gray,
+		MaxValue
+	}
+}

@@ -1,0 +1,11 @@
+namespace Rallaren
+{
+	public enum PingType
+	{
+		Attack,
+		Move,
+		Help,
+		Meat,
+		Cave
+	}
+}

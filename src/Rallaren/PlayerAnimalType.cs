@@ -1,0 +1,10 @@
+namespace Rallaren
+{
+	public enum PlayerAnimalType
+	{
+		Tiger = 0,
+		Wolf = 1,
+		Bear = 2,
+		None
+	}
+}

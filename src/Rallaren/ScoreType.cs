@@ -1,0 +1,10 @@
+namespace Rallaren
+{
+	public enum ScoreType
+	{
+		Level,
+		Survival,
+		NpcKill,
+		PlayerKill
+	}
+}

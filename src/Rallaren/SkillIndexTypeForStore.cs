@@ -1,0 +1,14 @@
+namespace Rallaren
+{
+	public enum SkillIndexTypeForStore
+	{
+		Madness = 0,
+		Gluttony,
+		Ambition,
+		FastAttack,
+		Bloodsucking,
+		Violent,
+		SuicideBomb,
+		MaxValue
+	}
+}

@@ -1,0 +1,10 @@
+namespace Rallaren
+{
+	public enum StatusType
+	{
+		Hp,
+		AttackPower,
+		Stamina,
+		BodyScale
+	}
+}

@@ -1,0 +1,9 @@
+public enum TipType
+{
+	MainScene,
+	AnimalChoice,
+	SkillChoice,
+	FlockScene,
+	GameScene,
+	GameOver
+}

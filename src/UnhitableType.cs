@@ -1,0 +1,6 @@
+public enum UnhitableType
+{
+	Hitable,
+	Unhitable,
+	UnhitableWithImage
+}

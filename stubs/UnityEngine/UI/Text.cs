@@ -1,0 +1,10 @@
+// Stand-in for Unity's UnityEngine.UI.Text (plain, no engine).
+namespace UnityEngine.UI
+{
+	public class Text : MaskableGraphic
+	{
+		[SerializeField] private string m_Text = string.Empty;
+
+		public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
+	}
+}
