@@ -20,23 +20,4 @@ namespace UnityEngine.Networking
 	{
 		public int channel = 0;
 	}
-
-	[AttributeUsage(AttributeTargets.Method)]
-	public class ServerAttribute : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Method)]
-	public class ClientAttribute : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Method)]
-	public class ServerCallbackAttribute : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Method)]
-	public class ClientCallbackAttribute : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public class NetworkSettingsAttribute : Attribute
-	{
-		public int channel = 0;
-		public float sendInterval = 0.1f;
-	}
 }

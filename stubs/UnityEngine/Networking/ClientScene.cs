@@ -16,7 +16,7 @@ namespace UnityEngine.Networking
 
 		public static NetworkConnection readyConnection { get; private set; }
 
-		public static Dictionary<NetworkInstanceId, NetworkIdentity> objects { get { return s_Objects; } }
+		internal static Dictionary<NetworkInstanceId, NetworkIdentity> objects { get { return s_Objects; } }
 
 		internal static void RegisterHandlers(NetworkClient client)
 		{
@@ -70,15 +70,7 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		public static GameObject FindLocalObject(NetworkInstanceId netId)
-		{
-			NetworkIdentity identity;
-			if (s_Objects.TryGetValue(netId, out identity) && identity != null)
-				return identity.gameObject;
-			return null;
-		}
-
-		public static void DestroyAllClientObjects()
+		internal static void DestroyAllClientObjects()
 		{
 			foreach (NetworkIdentity identity in s_Objects.Values.ToList())
 			{
@@ -195,8 +187,6 @@ namespace UnityEngine.Networking
 			s_Objects.Remove(netId);
 			if (identity == null)
 				return;
-			foreach (NetworkBehaviour behaviour in identity.behaviours)
-				behaviour.OnNetworkDestroy();
 			s_LocalPlayers.RemoveAll(pc => pc.unetView == identity);
 			netMsg.conn.playerControllers.RemoveAll(pc => pc.unetView == identity);
 			if (identity.isSceneObject)

@@ -21,8 +21,6 @@ namespace UnityEngine.Networking
 		public ushort MaxSentMessageQueueSize { get; set; } = 128;
 		public ConnectionAcksType AcksType { get; set; } = ConnectionAcksType.Acks32;
 
-		public int ChannelCount { get { return channels.Count; } }
-
 		public byte AddChannel(QosType value)
 		{
 			channels.Add(value);

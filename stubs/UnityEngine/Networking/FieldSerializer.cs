@@ -91,7 +91,6 @@ namespace UnityEngine.Networking
 				case TypeCode.UInt64: w.Write((ulong)value); return;
 				case TypeCode.Single: w.Write((float)value); return;
 				case TypeCode.Double: w.Write((double)value); return;
-				case TypeCode.Decimal: w.Write((decimal)value); return;
 				case TypeCode.String: w.Write((string)value); return;
 			}
 			if (type == typeof(Vector2)) { w.Write((Vector2)value); return; }
@@ -149,7 +148,6 @@ namespace UnityEngine.Networking
 				case TypeCode.UInt64: return r.ReadUInt64();
 				case TypeCode.Single: return r.ReadSingle();
 				case TypeCode.Double: return r.ReadDouble();
-				case TypeCode.Decimal: return r.ReadDecimal();
 				case TypeCode.String: return r.ReadString();
 			}
 			if (type == typeof(Vector2)) return r.ReadVector2();

@@ -31,15 +31,10 @@ namespace UnityEngine.Networking
 
 		public bool hasAuthority { get { return myView != null && myView.hasAuthority; } }
 
-		public bool localPlayerAuthority { get { return myView != null && myView.localPlayerAuthority; } }
-
 		public NetworkInstanceId netId { get { return myView == null ? NetworkInstanceId.Invalid : myView.netId; } }
 
 		public NetworkConnection connectionToClient { get { return myView == null ? null : myView.connectionToClient; } }
 
-		public NetworkConnection connectionToServer { get { return myView == null ? null : myView.connectionToServer; } }
-
-		public short playerControllerId { get { return myView == null ? (short)-1 : myView.playerControllerId; } }
 
 		public virtual void OnStartServer()
 		{
@@ -51,24 +46,6 @@ namespace UnityEngine.Networking
 
 		public virtual void OnStartLocalPlayer()
 		{
-		}
-
-		public virtual void OnStartAuthority()
-		{
-		}
-
-		public virtual void OnNetworkDestroy()
-		{
-		}
-
-		public virtual int GetNetworkChannel()
-		{
-			return 0;
-		}
-
-		public virtual float GetNetworkSendInterval()
-		{
-			return 0.1f;
 		}
 
 		// The owning client asks the server to run cmdName on the server's copy of this object.

@@ -28,25 +28,15 @@ namespace UnityEngine.Networking
 			ClientScene.RegisterHandlers(this);
 		}
 
-		public static List<NetworkClient> allClients { get { return s_Clients; } }
-
-		public static bool active { get { return s_Clients.Count > 0; } }
-
-		public string serverIp { get; private set; }
-
-		public int serverPort { get; private set; }
+		internal static List<NetworkClient> allClients { get { return s_Clients; } }
 
 		public NetworkConnection connection { get { return m_Connection; } }
-
-		public Dictionary<short, NetworkMessageDelegate> handlers { get { return m_Handlers; } }
 
 		public bool isConnected { get { return m_Connected && m_Connection != null && m_Connection.isConnected; } }
 
 		public void Connect(string serverIp, int serverPort)
 		{
-			this.serverIp = serverIp;
-			this.serverPort = serverPort;
-			var conn = new NetworkConnection { hostId = 0, connectionId = 1, address = serverIp, handlers = m_Handlers };
+			var conn = new NetworkConnection { connectionId = 1, handlers = m_Handlers };
 			m_Connection = conn;
 			NetworkLoop.Ensure();
 			var thread = new Thread(() =>
@@ -78,19 +68,9 @@ namespace UnityEngine.Networking
 			m_Handlers[msgType] = handler;
 		}
 
-		public void UnregisterHandler(short msgType)
-		{
-			m_Handlers.Remove(msgType);
-		}
-
 		public bool Send(short msgType, MessageBase msg)
 		{
 			return SendByChannel(msgType, msg, 0);
-		}
-
-		public bool SendUnreliable(short msgType, MessageBase msg)
-		{
-			return SendByChannel(msgType, msg, 1);
 		}
 
 		public bool SendByChannel(short msgType, MessageBase msg, int channelId)
@@ -101,11 +81,6 @@ namespace UnityEngine.Networking
 				return false;
 			}
 			return m_Connection.SendByChannel(msgType, msg, channelId);
-		}
-
-		public bool SendWriter(NetworkWriter writer, int channelId)
-		{
-			return isConnected && m_Connection.SendWriter(writer, channelId);
 		}
 
 		// Round trip time in milliseconds, measured by the stand-in's own ping every second.

@@ -8,7 +8,7 @@ using System.Threading;
 
 namespace UnityEngine.Networking
 {
-	public class NetworkConnection : IDisposable
+	public class NetworkConnection
 	{
 		// Frames answered on the reading thread, so the round trip time leaves out the frame loop.
 		internal const short PingRequest = 19;
@@ -21,10 +21,8 @@ namespace UnityEngine.Networking
 			public bool connected;
 		}
 
-		public int hostId = -1;
 		public int connectionId = -1;
 		public bool isReady;
-		public string address;
 		readonly List<PlayerController> m_PlayerControllers = new List<PlayerController>();
 
 		TcpClient tcp;
@@ -108,11 +106,6 @@ namespace UnityEngine.Networking
 			return SendByChannel(msgType, msg, 0);
 		}
 
-		public virtual bool SendUnreliable(short msgType, MessageBase msg)
-		{
-			return SendByChannel(msgType, msg, 1);
-		}
-
 		public virtual bool SendByChannel(short msgType, MessageBase msg, int channelId)
 		{
 			var w = new NetworkWriter();
@@ -123,7 +116,7 @@ namespace UnityEngine.Networking
 		}
 
 		// The writer holds a whole frame: StartMessage, the message, FinishMessage.
-		public virtual bool SendWriter(NetworkWriter writer, int channelId)
+		internal bool SendWriter(NetworkWriter writer, int channelId)
 		{
 			if (!isConnected)
 				return false;
@@ -147,11 +140,6 @@ namespace UnityEngine.Networking
 			closed = true;
 			if (tcp != null)
 				tcp.Close();
-		}
-
-		public void Dispose()
-		{
-			Disconnect();
 		}
 
 		internal void Dispatch(byte[] data)
@@ -185,11 +173,6 @@ namespace UnityEngine.Networking
 			NetworkMessageDelegate handler;
 			if (handlers != null && handlers.TryGetValue(msgType, out handler))
 				InvokeHandler(handler, msgType, null);
-		}
-
-		public override string ToString()
-		{
-			return string.Format("hostId: {0} connectionId: {1} isReady: {2}", hostId, connectionId, isReady);
 		}
 	}
 }

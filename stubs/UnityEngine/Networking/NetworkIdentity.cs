@@ -1,7 +1,6 @@
 // Stand-in for UNet's UnityEngine.Networking.NetworkIdentity: the object's network id and state; keeps what the server last sent of its SyncVars.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 
@@ -10,9 +9,6 @@ namespace UnityEngine.Networking
 	public sealed class NetworkIdentity : MonoBehaviour
 	{
 		static readonly NetworkWriter s_Temp = new NetworkWriter();
-
-		// Kept for the views; authority follows ownership (the owning client, else the server).
-		public bool localPlayerAuthority;
 
 		NetworkBehaviour[] m_Behaviours;
 		byte[][][] m_LastSent;
@@ -26,18 +22,12 @@ namespace UnityEngine.Networking
 
 		public bool isLocalPlayer { get; internal set; }
 
+		// As UNet with localPlayerAuthority on player objects: the owning client, else the server.
 		public bool hasAuthority { get; internal set; }
 
 		public NetworkConnection connectionToClient { get; internal set; }
 
-		public NetworkConnection connectionToServer { get; internal set; }
-
-		public short playerControllerId { get; internal set; } = -1;
-
-		public ReadOnlyCollection<NetworkConnection> observers
-		{
-			get { return isServer ? NetworkServer.ReadyConnections().ToList().AsReadOnly() : null; }
-		}
+		internal NetworkConnection connectionToServer { get; set; }
 
 		internal NetworkBehaviour[] behaviours
 		{
@@ -73,7 +63,6 @@ namespace UnityEngine.Networking
 			hasAuthority = false;
 			connectionToClient = null;
 			connectionToServer = null;
-			playerControllerId = -1;
 			m_LastSent = null;
 		}
 
@@ -246,7 +235,6 @@ namespace UnityEngine.Networking
 				try
 				{
 					behaviour.OnStartLocalPlayer();
-					behaviour.OnStartAuthority();
 				}
 				catch (Exception e)
 				{

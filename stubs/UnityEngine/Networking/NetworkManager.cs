@@ -5,61 +5,43 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine.Networking
 {
-	public enum PlayerSpawnMethod
-	{
-		Random,
-		RoundRobin
-	}
-
 	public class NetworkManager : MonoBehaviour
 	{
 		public static NetworkManager singleton;
-		public static string networkSceneName = "";
-		public static List<Transform> s_StartPositions = new List<Transform>();
-		static int s_StartPositionIndex;
+		static readonly List<Transform> s_StartPositions = new List<Transform>();
 
 		public string networkAddress = "localhost";
 		public int networkPort = 7777;
-		public bool dontDestroyOnLoad = true;
 		public string offlineScene = "";
 		public string onlineScene = "";
 		public GameObject playerPrefab;
 		public bool autoCreatePlayer = true;
-		public PlayerSpawnMethod playerSpawnMethod = PlayerSpawnMethod.Random;
-		public int maxConnections = 4;
-		public bool customConfig;
-		public ConnectionConfig connectionConfig;
 
 		public NetworkClient client;
-		public bool isNetworkActive;
 
 		string m_PendingServerScene;
 		string m_PendingClientScene;
 		NetworkConnection m_ClientReadyConnection;
 		bool m_ClientLoadedScene;
 
-		public bool clientLoadedScene { get { return m_ClientLoadedScene; } }
-
+		// As Unity's: the first manager survives scene loads; a copy in a reloaded scene is destroyed.
 		protected virtual void Awake()
 		{
-			if (dontDestroyOnLoad)
+			if (singleton != null && singleton != this)
 			{
-				if (singleton != null && singleton != this)
-				{
-					Destroy(gameObject);
-					return;
-				}
-				DontDestroyOnLoad(gameObject);
+				Destroy(gameObject);
+				return;
 			}
+			DontDestroyOnLoad(gameObject);
 			singleton = this;
 		}
 
-		public static void RegisterStartPosition(Transform start)
+		internal static void RegisterStartPosition(Transform start)
 		{
 			s_StartPositions.Add(start);
 		}
 
-		public static void UnRegisterStartPosition(Transform start)
+		internal static void UnRegisterStartPosition(Transform start)
 		{
 			s_StartPositions.Remove(start);
 		}
@@ -71,22 +53,11 @@ namespace UnityEngine.Networking
 
 		public bool StartServer(ConnectionConfig config, int maxConnections)
 		{
-			customConfig = true;
-			connectionConfig = config;
-			this.maxConnections = maxConnections;
-			return StartServer();
-		}
-
-		public bool StartServer()
-		{
 			singleton = this;
 			if (!NetworkServer.Listen(networkPort))
 				return false;
-			NetworkServer.RegisterHandler(MsgType.Connect, OnServerConnectInternal);
 			NetworkServer.RegisterHandler(MsgType.Disconnect, OnServerDisconnectInternal);
 			NetworkServer.RegisterHandler(MsgType.AddPlayer, OnServerAddPlayerInternal);
-			isNetworkActive = true;
-			OnStartServer();
 			if (!string.IsNullOrEmpty(onlineScene) && onlineScene != offlineScene && onlineScene != ActiveSceneName())
 				ServerChangeScene(onlineScene);
 			else
@@ -94,47 +65,24 @@ namespace UnityEngine.Networking
 			return true;
 		}
 
-		public virtual void ServerChangeScene(string newSceneName)
+		void ServerChangeScene(string newSceneName)
 		{
-			networkSceneName = newSceneName;
 			m_PendingServerScene = newSceneName;
 			SceneManager.LoadScene(newSceneName);
-		}
-
-		public void StopServer()
-		{
-			if (!NetworkServer.active)
-				return;
-			OnStopServer();
-			NetworkServer.Shutdown();
-			isNetworkActive = false;
-			if (!string.IsNullOrEmpty(offlineScene))
-				SceneManager.LoadScene(offlineScene);
-		}
-
-		public NetworkClient StartClient()
-		{
-			return StartClient(null, null);
 		}
 
 		public NetworkClient StartClient(MatchInfo info, ConnectionConfig config)
 		{
 			singleton = this;
-			if (config != null)
-				connectionConfig = config;
-			isNetworkActive = true;
 			client = new NetworkClient();
 			client.RegisterHandler(MsgType.Connect, OnClientConnectInternal);
 			client.RegisterHandler(MsgType.Disconnect, OnClientDisconnectInternal);
 			client.Connect(networkAddress, networkPort);
-			OnStartClient(client);
 			return client;
 		}
 
 		public void StopClient()
 		{
-			OnStopClient();
-			isNetworkActive = false;
 			if (client != null)
 			{
 				client.Disconnect();
@@ -153,10 +101,8 @@ namespace UnityEngine.Networking
 		{
 			if (m_PendingServerScene != null && ActiveSceneName() == m_PendingServerScene)
 			{
-				string sceneName = m_PendingServerScene;
 				m_PendingServerScene = null;
 				NetworkServer.SpawnObjects();
-				OnServerSceneChanged(sceneName);
 			}
 			if (m_PendingClientScene != null && ActiveSceneName() == m_PendingClientScene)
 			{
@@ -175,15 +121,7 @@ namespace UnityEngine.Networking
 			s_StartPositions.RemoveAll(t => t == null);
 			if (s_StartPositions.Count == 0)
 				return null;
-			if (playerSpawnMethod == PlayerSpawnMethod.Random)
-				return s_StartPositions[Random.Range(0, s_StartPositions.Count)];
-			s_StartPositionIndex = s_StartPositionIndex % s_StartPositions.Count;
-			return s_StartPositions[s_StartPositionIndex++];
-		}
-
-		void OnServerConnectInternal(NetworkMessage netMsg)
-		{
-			OnServerConnect(netMsg.conn);
+			return s_StartPositions[Random.Range(0, s_StartPositions.Count)];
 		}
 
 		void OnServerDisconnectInternal(NetworkMessage netMsg)
@@ -207,17 +145,12 @@ namespace UnityEngine.Networking
 			}
 			m_ClientReadyConnection = netMsg.conn;
 			m_PendingClientScene = onlineScene;
-			networkSceneName = onlineScene;
 			SceneManager.LoadScene(onlineScene);
 		}
 
 		void OnClientDisconnectInternal(NetworkMessage netMsg)
 		{
 			OnClientDisconnect(netMsg.conn);
-		}
-
-		public virtual void OnServerConnect(NetworkConnection conn)
-		{
 		}
 
 		public virtual void OnServerDisconnect(NetworkConnection conn)
@@ -244,10 +177,6 @@ namespace UnityEngine.Networking
 			NetworkServer.AddPlayerForConnection(conn, player, playerControllerId);
 		}
 
-		public virtual void OnServerSceneChanged(string sceneName)
-		{
-		}
-
 		public virtual void OnClientConnect(NetworkConnection conn)
 		{
 			if (m_ClientLoadedScene)
@@ -267,22 +196,6 @@ namespace UnityEngine.Networking
 			ClientScene.Ready(conn);
 			if (autoCreatePlayer && ClientScene.localPlayers.Count == 0)
 				ClientScene.AddPlayer(0);
-		}
-
-		public virtual void OnStartServer()
-		{
-		}
-
-		public virtual void OnStopServer()
-		{
-		}
-
-		public virtual void OnStartClient(NetworkClient client)
-		{
-		}
-
-		public virtual void OnStopClient()
-		{
 		}
 	}
 }

@@ -8,18 +8,12 @@ namespace UnityEngine.Networking
 		public short msgType;
 		public NetworkConnection conn;
 		public NetworkReader reader;
-		public int channelId;
 
 		public TMsg ReadMessage<TMsg>() where TMsg : MessageBase, new()
 		{
 			var msg = new TMsg();
 			msg.Deserialize(reader);
 			return msg;
-		}
-
-		public void ReadMessage<TMsg>(TMsg msg) where TMsg : MessageBase
-		{
-			msg.Deserialize(reader);
 		}
 	}
 }

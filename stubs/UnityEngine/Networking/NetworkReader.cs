@@ -39,11 +39,6 @@ namespace UnityEngine.Networking
 
 		public int Length { get { return m_Length; } }
 
-		public void SeekZero()
-		{
-			m_Pos = 0;
-		}
-
 		public byte ReadByte()
 		{
 			if (m_Pos >= m_Length)
@@ -114,11 +109,6 @@ namespace UnityEngine.Networking
 			return BitConverter.UInt64BitsToDouble(ReadUInt64());
 		}
 
-		public decimal ReadDecimal()
-		{
-			return new decimal(new[] { ReadInt32(), ReadInt32(), ReadInt32(), ReadInt32() });
-		}
-
 		public uint ReadPackedUInt32()
 		{
 			byte a0 = ReadByte();
@@ -147,21 +137,6 @@ namespace UnityEngine.Networking
 			string value = Encoding.UTF8.GetString(m_Buffer, m_Pos, count);
 			m_Pos += count;
 			return value;
-		}
-
-		public byte[] ReadBytes(int count)
-		{
-			if (count < 0 || m_Pos + count > m_Length)
-				throw new EndOfStreamException("NetworkReader: read past the end of the message");
-			var value = new byte[count];
-			Array.Copy(m_Buffer, m_Pos, value, 0, count);
-			m_Pos += count;
-			return value;
-		}
-
-		public byte[] ReadBytesAndSize()
-		{
-			return ReadBytes((int)ReadPackedUInt32());
 		}
 
 		public Vector2 ReadVector2()
@@ -198,12 +173,6 @@ namespace UnityEngine.Networking
 		{
 			NetworkIdentity identity = ReadNetworkIdentity();
 			return identity == null ? null : identity.gameObject;
-		}
-
-		public Transform ReadTransform()
-		{
-			GameObject go = ReadGameObject();
-			return go == null ? null : go.transform;
 		}
 
 		public TMsg ReadMessage<TMsg>() where TMsg : MessageBase, new()

@@ -4,10 +4,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine.Networking
 {
@@ -30,13 +28,9 @@ namespace UnityEngine.Networking
 
 		public static ReadOnlyCollection<NetworkConnection> connections { get { return s_ReadOnlyConnections; } }
 
-		public static Dictionary<NetworkInstanceId, NetworkIdentity> objects { get { return s_Objects; } }
-
-		public static Dictionary<short, NetworkMessageDelegate> handlers { get { return s_Handlers; } }
+		internal static Dictionary<NetworkInstanceId, NetworkIdentity> objects { get { return s_Objects; } }
 
 		public static float maxDelay { get; set; } = 0.1f;
-
-		public static int listenPort { get; private set; }
 
 		public static bool Listen(int serverPort)
 		{
@@ -51,7 +45,6 @@ namespace UnityEngine.Networking
 				s_Listener = null;
 				return false;
 			}
-			listenPort = serverPort;
 			s_Connections.Clear();
 			s_Connections.Add(null);
 			RegisterHandler(MsgType.Ready, OnClientReadyMessage);
@@ -74,8 +67,6 @@ namespace UnityEngine.Networking
 				{
 					TcpClient client = listener.AcceptTcpClient();
 					var conn = new NetworkConnection();
-					conn.hostId = 0;
-					conn.address = ((IPEndPoint)client.Client.RemoteEndPoint).Address.ToString();
 					conn.handlers = s_Handlers;
 					conn.Attach(client, incoming);
 					incoming.Enqueue(new NetworkConnection.Incoming { conn = conn, connected = true });
@@ -106,11 +97,6 @@ namespace UnityEngine.Networking
 		public static void RegisterHandler(short msgType, NetworkMessageDelegate handler)
 		{
 			s_Handlers[msgType] = handler;
-		}
-
-		public static void UnregisterHandler(short msgType)
-		{
-			s_Handlers.Remove(msgType);
 		}
 
 		internal static void Update()
@@ -171,35 +157,6 @@ namespace UnityEngine.Networking
 			return false;
 		}
 
-		public static bool SendToAll(short msgType, MessageBase msg)
-		{
-			return SendByChannelToAll(msgType, msg, 0);
-		}
-
-		public static bool SendByChannelToAll(short msgType, MessageBase msg, int channelId)
-		{
-			bool result = true;
-			foreach (NetworkConnection conn in s_Connections.ToArray())
-			{
-				if (conn != null)
-					result &= SendTo(conn, msgType, msg, channelId);
-			}
-			return result;
-		}
-
-		public static bool SendToReady(GameObject contextObj, short msgType, MessageBase msg)
-		{
-			return SendByChannelToReady(contextObj, msgType, msg, 0);
-		}
-
-		public static bool SendByChannelToReady(GameObject contextObj, short msgType, MessageBase msg, int channelId)
-		{
-			bool result = true;
-			foreach (NetworkConnection conn in ReadyConnections())
-				result &= SendTo(conn, msgType, msg, channelId);
-			return result;
-		}
-
 		internal static void SendWriterToReady(NetworkWriter writer)
 		{
 			foreach (NetworkConnection conn in ReadyConnections())
@@ -224,19 +181,11 @@ namespace UnityEngine.Networking
 			lastBufferedPerSecond = 0;
 		}
 
-		public static GameObject FindLocalObject(NetworkInstanceId netId)
-		{
-			NetworkIdentity identity;
-			if (s_Objects.TryGetValue(netId, out identity) && identity != null)
-				return identity.gameObject;
-			return null;
-		}
-
 		// Gives netIds to the loaded scene's objects that have a NetworkIdentity (matched on clients by scenePath).
-		public static bool SpawnObjects()
+		internal static void SpawnObjects()
 		{
 			if (!active)
-				return false;
+				return;
 			foreach (GameObject go in GameObject.All.ToList())
 			{
 				if (go == null || string.IsNullOrEmpty(go.scenePath))
@@ -248,7 +197,6 @@ namespace UnityEngine.Networking
 					SpawnObject(identity);
 				}
 			}
-			return true;
 		}
 
 		public static void Spawn(GameObject obj)
@@ -334,8 +282,6 @@ namespace UnityEngine.Networking
 				return;
 			s_Objects.Remove(identity.netId);
 			SendDestroyMessage(identity.netId);
-			foreach (NetworkBehaviour behaviour in identity.behaviours)
-				behaviour.OnNetworkDestroy();
 			NetworkConnection owner = identity.connectionToClient;
 			if (owner != null)
 				owner.playerControllers.RemoveAll(pc => pc.unetView == identity);
@@ -365,7 +311,6 @@ namespace UnityEngine.Networking
 				return false;
 			}
 			identity.connectionToClient = conn;
-			identity.playerControllerId = playerControllerId;
 			conn.playerControllers.Add(new PlayerController(player, playerControllerId));
 			if (identity.netId.IsEmpty())
 				Spawn(player);
@@ -384,11 +329,6 @@ namespace UnityEngine.Networking
 					SendSpawnMessage(identity, conn);
 			}
 			conn.Send(MsgType.SpawnFinished, new SpawnFinishedMessage { state = 1 });
-		}
-
-		public static void SetClientNotReady(NetworkConnection conn)
-		{
-			conn.isReady = false;
 		}
 
 		public static void DestroyPlayersForConnection(NetworkConnection conn)

@@ -34,12 +34,6 @@ namespace UnityEngine.Networking
 			return Environment.TickCount;
 		}
 
-		public static int GetRemoteDelayTimeMS(int hostId, int connectionId, int remoteTime, out byte error)
-		{
-			error = 0;
-			return Math.Max(0, Environment.TickCount - remoteTime);
-		}
-
 		public static int GetIncomingMessageQueueSize(int hostId, out byte error)
 		{
 			error = 0;

@@ -19,8 +19,6 @@ namespace UnityEngine.Networking
 			m_Buffer = buffer;
 		}
 
-		public short Position { get { return (short)m_Pos; } }
-
 		internal int Length { get { return m_Pos; } }
 
 		internal byte[] Buffer { get { return m_Buffer; } }
@@ -32,12 +30,7 @@ namespace UnityEngine.Networking
 			return result;
 		}
 
-		public byte[] AsArray()
-		{
-			return ToArray();
-		}
-
-		public void SeekZero()
+		internal void SeekZero()
 		{
 			m_Pos = 0;
 		}
@@ -164,12 +157,6 @@ namespace UnityEngine.Networking
 			Write(BitConverter.DoubleToUInt64Bits(value));
 		}
 
-		public void Write(decimal value)
-		{
-			foreach (int part in decimal.GetBits(value))
-				Write(part);
-		}
-
 		public void Write(string value)
 		{
 			if (value == null)
@@ -182,30 +169,11 @@ namespace UnityEngine.Networking
 			Write(bytes, 0, bytes.Length);
 		}
 
-		public void Write(byte[] buffer, int count)
-		{
-			Write(buffer, 0, count);
-		}
-
 		public void Write(byte[] buffer, int offset, int count)
 		{
 			Reserve(count);
 			Array.Copy(buffer, offset, m_Buffer, m_Pos, count);
 			m_Pos += count;
-		}
-
-		public void WriteBytesAndSize(byte[] buffer, int count)
-		{
-			if (buffer == null)
-				count = 0;
-			WritePackedUInt32((uint)count);
-			if (count > 0)
-				Write(buffer, 0, count);
-		}
-
-		public void WriteBytesFull(byte[] buffer)
-		{
-			WriteBytesAndSize(buffer, buffer == null ? 0 : buffer.Length);
 		}
 
 		public void Write(Vector2 value)
@@ -250,16 +218,6 @@ namespace UnityEngine.Networking
 		public void Write(GameObject value)
 		{
 			Write(value == null ? null : value.GetComponent<NetworkIdentity>());
-		}
-
-		public void Write(Transform value)
-		{
-			Write(value == null ? null : value.gameObject);
-		}
-
-		public void Write(MessageBase msg)
-		{
-			msg.Serialize(this);
 		}
 	}
 }

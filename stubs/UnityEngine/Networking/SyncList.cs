@@ -11,22 +11,7 @@ namespace UnityEngine.Networking
 
 	public abstract class SyncList<T> : IList<T>, ISyncList
 	{
-		public enum Operation
-		{
-			OP_ADD,
-			OP_CLEAR,
-			OP_INSERT,
-			OP_REMOVE,
-			OP_REMOVEAT,
-			OP_SET,
-			OP_DIRTY
-		}
-
-		public delegate void SyncListChanged(Operation op, int itemIndex);
-
 		readonly List<T> m_Objects = new List<T>();
-
-		public SyncListChanged Callback;
 
 		public int Count { get { return m_Objects.Count; } }
 
@@ -93,11 +78,6 @@ namespace UnityEngine.Networking
 			m_Objects.Clear();
 			foreach (object item in items)
 				m_Objects.Add((T)item);
-			if (Callback == null)
-				return;
-			Callback(Operation.OP_CLEAR, 0);
-			for (int i = 0; i < m_Objects.Count; i++)
-				Callback(Operation.OP_ADD, i);
 		}
 	}
 

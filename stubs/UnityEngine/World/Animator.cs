@@ -21,6 +21,7 @@ namespace UnityEngine
 		sealed class Parameter
 		{
 			internal string name;
+			internal int hash;
 			internal AnimatorControllerParameterType type;
 			internal float value;
 		}
@@ -111,7 +112,7 @@ namespace UnityEngine
 			{
 				string name;
 				lock (names) names.TryGetValue(hash, out name);
-				p = new Parameter { name = name, type = type };
+				p = new Parameter { name = name, hash = hash, type = type };
 				parameterByHash[hash] = p;
 				parameterOrder.Add(p);
 			}
@@ -157,7 +158,7 @@ namespace UnityEngine
 				for (int i = 0; i < list.Length; i++)
 				{
 					Parameter p = parameterOrder[i];
-					list[i] = new AnimatorControllerParameter { name = p.name, type = p.type };
+					list[i] = new AnimatorControllerParameter { name = p.name, hash = p.hash, type = p.type };
 				}
 				return list;
 			}
@@ -261,7 +262,8 @@ namespace UnityEngine
 			bool moved = false;
 			foreach (Parameter p in parameterOrder)
 			{
-				if (p.type != AnimatorControllerParameterType.Trigger || p.value == 0f || p.name == null) continue;
+				if (p.type != AnimatorControllerParameterType.Trigger || p.value == 0f) continue;
+				if (p.name == null) lock (names) names.TryGetValue(p.hash, out p.name);
 				foreach (AnimatorControllerFile.State s in file.states)
 				{
 					if (s.trigger == p.name && Holds(s.when))

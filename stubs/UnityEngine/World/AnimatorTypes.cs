@@ -10,8 +10,9 @@ namespace UnityEngine
 		public float defaultFloat;
 		public int defaultInt;
 		public bool defaultBool;
+		internal int hash;
 
-		public int nameHash { get { return Animator.StringToHash(name); } }
+		public int nameHash { get { return name != null ? Animator.StringToHash(name) : hash; } }
 	}
 
 	public struct AnimatorStateInfo
