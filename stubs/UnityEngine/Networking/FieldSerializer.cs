@@ -21,7 +21,7 @@ namespace UnityEngine.Networking
 			for (Type t = type; t != null && t != typeof(object) && t != typeof(ValueType) && t != typeof(MessageBase); t = t.BaseType)
 			{
 				list.InsertRange(0, t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
-					.Where(f => !f.IsNotSerialized)
+					.Where(f => (f.Attributes & FieldAttributes.NotSerialized) == 0)
 					.OrderBy(f => f.MetadataToken));
 			}
 			fields = list.ToArray();
