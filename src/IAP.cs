@@ -32,7 +32,10 @@ public class IAP : MonoBehaviour
 	{
 		// The store is set up once a run; the menu comes back after every game.
 		if (storeController != null)
+		{
+			MyIStoreListener.CallInitializedCallback();
 			return;
+		}
 
 		var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
 		builder.AddProduct(noAdsId, ProductType.NonConsumable);
