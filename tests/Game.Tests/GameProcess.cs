@@ -9,38 +9,37 @@ namespace Game.Tests;
 public sealed class GameProcess : IDisposable
 {
 	public static readonly string Root = FindRoot();
-	static readonly string Config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Name;
+	static readonly string Config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
 
 	readonly Process process;
 	readonly BlockingCollection<string> lines = new();
 	readonly List<string> seen = new();
-	public readonly string Prefs = Directory.CreateTempSubdirectory("prefs").FullName;
+	public string Prefs { get; private init; }
 
-	GameProcess(string dll, string args)
+	GameProcess(string dll, string args, string env = null)
 	{
-		process = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" " + args) {
+		var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" " + args) {
 			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
 			WorkingDirectory = Path.GetDirectoryName(dll),
-		});
+		};
+		if (env != null)
+			info.Environment[env.Split('=')[0]] = env.Split('=', 2)[1];
+		process = Process.Start(info);
 		process.OutputDataReceived += (_, e) => { if (e.Data != null) lines.Add(e.Data); };
 		process.ErrorDataReceived += (_, e) => { if (e.Data != null) lines.Add(e.Data); };
 		process.BeginOutputReadLine();
 		process.BeginErrorReadLine();
 	}
 
-	public static GameProcess Player(string args)
-	{
-		var p = new GameProcess(Path.Combine(Root, "examples/Player/bin", Config, "net10.0/Player.dll"), args);
-		return p;
-	}
+	static readonly string PlayerDll = Path.Combine(Root, "examples/Player/bin", Config, "net10.0/Player.dll");
 
-	public static GameProcess Client(string args = "-development") => StartPlayer(args);
+	public static GameProcess Server(int port) => new(PlayerDll, "-server -port " + port);
 
-	static GameProcess StartPlayer(string args)
+	// A client with its own PlayerPrefs folder (Prefs); env is one NAME=VALUE for the process.
+	public static GameProcess Client(string args = "-development", string env = null)
 	{
-		var dll = Path.Combine(Root, "examples/Player/bin", Config, "net10.0/Player.dll");
 		var prefs = Directory.CreateTempSubdirectory("prefs").FullName;
-		return new GameProcess(dll, args + " -prefs " + prefs);
+		return new GameProcess(PlayerDll, args + " -prefs " + prefs, env) { Prefs = prefs };
 	}
 
 	public static GameProcess Backend(string settings) =>
