@@ -104,6 +104,43 @@ public sealed class GameProcess : IDisposable
 		process.Dispose();
 	}
 
+	// A client started on an existing PlayerPrefs folder: a later start of the same phone.
+	public static GameProcess ClientIn(string prefs, string args = "-development", string env = null) =>
+		new(PlayerDll, args + " -prefs " + prefs, env) { Prefs = prefs };
+
+	// A new PlayerPrefs folder whose prefs.json holds the JSON, as left by earlier runs.
+	public static string NewPrefs(string json)
+	{
+		var prefs = Directory.CreateTempSubdirectory("prefs").FullName;
+		File.WriteAllText(Path.Combine(prefs, "prefs.json"), json);
+		return prefs;
+	}
+
+	// Quits (the player saves its PlayerPrefs) and returns the saved prefs.json.
+	public Newtonsoft.Json.Linq.JObject QuitAndReadPrefs()
+	{
+		Send("quit");
+		process.WaitForExit(20000);
+		return Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Prefs, "prefs.json")));
+	}
+
+	// A development client of a player build whose MainMenu scene points it at the port (the build's server setting).
+	public static GameProcess ClientOf(int port, string args = "-development", string env = null)
+	{
+		var dir = Path.Combine(Path.GetTempPath(), "player-" + Environment.ProcessId + "-" + port);
+		if (!Directory.Exists(dir)) {
+			foreach (var file in Directory.GetFiles(Path.GetDirectoryName(PlayerDll), "*", SearchOption.AllDirectories)) {
+				var copy = Path.Combine(dir, Path.GetRelativePath(Path.GetDirectoryName(PlayerDll), file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
+			var scene = Path.Combine(dir, "Scenes/MainMenu.json");
+			File.WriteAllText(scene, File.ReadAllText(scene).Replace("\"networkPort\":7777", "\"networkPort\":" + port));
+		}
+		var prefs = Directory.CreateTempSubdirectory("prefs").FullName;
+		return new GameProcess(Path.Combine(dir, "Player.dll"), args + " -prefs " + prefs, env) { Prefs = prefs };
+	}
+
 	static string FindRoot()
 	{
 		var dir = new DirectoryInfo(AppContext.BaseDirectory);
@@ -111,4 +148,38 @@ public sealed class GameProcess : IDisposable
 			dir = dir.Parent;
 		return dir.FullName;
 	}
+
+	// As ClientOf (a development client of a build pointed at the port), started on an existing PlayerPrefs folder.
+	public static GameProcess ClientOfIn(int port, string prefs, string args = "-development")
+	{
+		ClientOf(port, "-scene None").Dispose();
+		var dll = Path.Combine(Path.GetTempPath(), "player-" + Environment.ProcessId + "-" + port, "Player.dll");
+		return new GameProcess(dll, args + " -prefs " + prefs) { Prefs = prefs };
+	}
+
+	// A shell script run as root in a network namespace of its own with only loopback up (unshare -n), where the fixed
+	// ports of the scenes (7777, 8750) are free and no global IPv6 address is seen; $PLAYER and $BACKEND are the two
+	// programs' dlls. A script that ends in `exec dotnet $PLAYER ...` makes that player this process (Id).
+	public static GameProcess Isolated(string script) => new(script);
+
+	GameProcess(string script)
+	{
+		var info = new ProcessStartInfo("unshare") {
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+			WorkingDirectory = Path.GetDirectoryName(PlayerDll),
+		};
+		foreach (var arg in new[] { "-n", "sh", "-c", "ip link set lo up; " + script })
+			info.ArgumentList.Add(arg);
+		info.Environment["PLAYER"] = PlayerDll;
+		info.Environment["BACKEND"] = Path.Combine(Root, "stubs/Backend/bin", Config, "net10.0/Backend.dll");
+		Prefs = Directory.CreateTempSubdirectory("prefs").FullName;
+		info.Environment["PREFS"] = Prefs;
+		process = Process.Start(info);
+		process.OutputDataReceived += (_, e) => { if (e.Data != null) lines.Add(e.Data); };
+		process.ErrorDataReceived += (_, e) => { if (e.Data != null) lines.Add(e.Data); };
+		process.BeginOutputReadLine();
+		process.BeginErrorReadLine();
+	}
+
+	public int Id => process.Id;
 }

@@ -92,4 +92,29 @@ public class RulesTests
 		Assert.Equal(103, flock.GetMasterPlayerSerial());
 		Assert.True(c.isFlockMaster);
 	}
+
+	// PopupScaler without frames (PlayerLoop offers no frame step here): the start scale, and a reverse before the end.
+	[Fact]
+	public void PopupScalerStartsAtTheStartScaleAndAnEarlyReverseDespawnsOrDestroysAtOnce()
+	{
+		var prefab = new GameObject("popup");
+		GameObject pooled = Lean.Pool.LeanPool.Spawn(prefab), destroyed = Lean.Pool.LeanPool.Spawn(prefab), kept = Lean.Pool.LeanPool.Spawn(prefab);
+		var scaler = new Util.PopupScaler();
+		scaler.Start(pooled.transform, 0f, 2f);
+		Assert.Equal(1f, pooled.transform.localScale.x);
+		scaler.Start(pooled.transform, 0.25f);
+		Assert.Equal(new Vector3(0.25f, 0.25f, 0), pooled.transform.localScale);
+		scaler.Reverse();
+		Assert.False(pooled.activeSelf);
+
+		var destroying = new Util.PopupScaler();
+		destroying.Start(destroyed.transform);
+		destroying.Reverse(true, false);
+		Assert.True(destroyed.activeSelf); // destroyed at the frame's end, not put back in the pool
+
+		var keeping = new Util.PopupScaler();
+		keeping.Start(kept.transform);
+		keeping.Reverse(false);
+		Assert.True(kept.activeSelf);
+	}
 }
