@@ -182,4 +182,7 @@ public sealed class GameProcess : IDisposable
 	}
 
 	public int Id => process.Id;
+
+	// A dedicated server with more player options, e.g. -development.
+	public static GameProcess ServerWith(int port, string args) => new(PlayerDll, "-server -port " + port + " " + args);
 }
