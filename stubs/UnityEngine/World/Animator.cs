@@ -384,8 +384,10 @@ namespace UnityEngine
 				m_RootRotation = t.rotation;
 				return;
 			}
-			float axisX = GetFloat(axisXHash);
-			float axisZ = Math.Max(0f, GetFloat(axisZHash));
+			// A state whose clip stands still ("rootMotion": false) gives no motion, whatever the axes say.
+			bool moves = current == null || current.rootMotion;
+			float axisX = moves ? GetFloat(axisXHash) : 0f;
+			float axisZ = moves ? Math.Max(0f, GetFloat(axisZHash)) : 0f;
 			float forward = GetBool(runHash) ? rootRunSpeed : rootMoveSpeed;
 			float scale = Math.Abs(t.lossyScale.x);
 			m_DeltaRotation = Quaternion.Euler(0f, axisX * rootTurnSpeed * m_Speed * dt, 0f);

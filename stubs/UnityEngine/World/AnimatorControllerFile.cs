@@ -30,6 +30,7 @@ namespace UnityEngine
 			internal string trigger;
 			internal float length;
 			internal bool loop;
+			internal bool rootMotion = true;
 			internal string next;
 			internal List<Condition> when = new List<Condition>();
 			internal List<Condition> exitWhen = new List<Condition>();
@@ -95,6 +96,7 @@ namespace UnityEngine
 					if (v.TryGetProperty("trigger", out f)) s.trigger = f.ValueKind == JsonValueKind.String ? f.GetString() : "";
 					if (v.TryGetProperty("length", out f)) s.length = f.GetSingle();
 					if (v.TryGetProperty("loop", out f)) s.loop = f.GetBoolean();
+					if (v.TryGetProperty("rootMotion", out f)) s.rootMotion = f.GetBoolean();
 					if (v.TryGetProperty("next", out f)) s.next = f.GetString();
 					if (v.TryGetProperty("when", out f)) s.when = Conditions(f);
 					if (v.TryGetProperty("exitWhen", out f)) s.exitWhen = Conditions(f);
