@@ -77,7 +77,8 @@ public sealed class GameProcess : IDisposable
 		throw new Xunit.Sdk.XunitException("no line with \"" + text + "\" in:\n" + string.Join("\n", seen.TakeLast(60)));
 	}
 
-	// Prints the screen and returns its lines.
+	// Prints the screen and returns its lines: "path | ..." lines, and the bare path of an object that shows no text and
+	// cannot be clicked (a button that is not interactable); object names under a canvas have no spaces.
 	public List<string> Screen()
 	{
 		Send("screen");
@@ -86,7 +87,7 @@ public sealed class GameProcess : IDisposable
 		while (DateTime.Now < end && lines.TryTake(out var line, 20000)) {
 			if (line == "--")
 				return result;
-			if (line.Contains(" | "))
+			if (line.Contains(" | ") || line.Contains('/') && !line.Contains(' ') && !line.Contains(':'))
 				result.Add(line);
 			else
 				seen.Add(line);

@@ -15,7 +15,7 @@ public class WorldJobsTests
 	const string Join = "Canvas/UiFlockChoice/Scroll/Content/UiFlockListItem/JoinButton";
 	const string Members = "Canvas/MemberStatusGroup/Content/UiMemberStatus/Text | ";
 
-	static List<string> Until(GameProcess client, Func<List<string>, bool> done, int seconds = 15)
+	internal static List<string> Until(GameProcess client, Func<List<string>, bool> done, int seconds = 15)
 	{
 		var end = DateTime.Now.AddSeconds(seconds);
 		var screen = client.Screen();
@@ -26,19 +26,20 @@ public class WorldJobsTests
 		return screen;
 	}
 
-	static List<string> Until(GameProcess client, string line, int seconds = 15)
+	internal static List<string> Until(GameProcess client, string line, int seconds = 15)
 	{
 		var screen = Until(client, s => s.Any(l => l.StartsWith(line)), seconds);
 		Assert.Contains(screen, l => l.StartsWith(line));
 		return screen;
 	}
 
-	// Signed in as a guest, the animal and no skill chosen: the flock screens are up.
-	static GameProcess ToFlocks(int port, string nick, string animal, string prefs = "")
+	// Signed in as a guest (or, nick null, with the social sign-in), the animal and no skill chosen: the flock screens are up.
+	internal static GameProcess ToFlocks(int port, string nick, string animal, string prefs = "")
 	{
 		var client = GameProcess.ClientOfIn(port, GameProcess.NewPrefs(Later + prefs + "}"));
-		client.Send("wait 1", "tap Canvas/MainMenu/PlayButton", "type Canvas/UiLogin/NickName " + nick, "tap Canvas/UiLogin/LoginButton",
-			"tap Canvas/UiMessageBox/CheckButton");
+		client.Send("wait 1", "tap Canvas/MainMenu/PlayButton");
+		client.Send(nick == null ? new[] { "tap Canvas/UiLogin/SocialButton" }
+			: new[] { "type Canvas/UiLogin/NickName " + nick, "tap Canvas/UiLogin/LoginButton", "tap Canvas/UiMessageBox/CheckButton" });
 		Until(client, "Canvas/UiAnimalChoice/Title");
 		client.Send("tap Canvas/UiAnimalChoice/" + animal + "/Choice", "tap Canvas/UiSkillChoice/NextButton");
 		Until(client, "Canvas/UiFlockChoice/RefreshButton | (button)");
@@ -46,7 +47,7 @@ public class WorldJobsTests
 	}
 
 	// In the world: as the master of a new flock, or (flock null) as a member of the first flock listed.
-	static GameProcess Enter(int port, string nick, string animal, string flock, string prefs = "")
+	internal static GameProcess Enter(int port, string nick, string animal, string flock, string prefs = "")
 	{
 		var client = ToFlocks(port, nick, animal, prefs);
 		if (flock == null) {
@@ -60,14 +61,14 @@ public class WorldJobsTests
 	}
 
 	// Whether the object is active, visible on the screen or not (an image): `type` answers for any object.
-	static bool Active(GameProcess client, string path)
+	internal static bool Active(GameProcess client, string path)
 	{
 		client.Send("type " + path);
 		return client.Expect(": " + path).StartsWith("no input field");
 	}
 
 	// Waits until the object is active (or, active false, gone); returns whether it came to be so.
-	static bool Becomes(GameProcess client, string path, bool active = true, int seconds = 10)
+	internal static bool Becomes(GameProcess client, string path, bool active = true, int seconds = 10)
 	{
 		var end = DateTime.Now.AddSeconds(seconds);
 		while (Active(client, path) != active)

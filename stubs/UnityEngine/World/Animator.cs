@@ -401,7 +401,8 @@ namespace UnityEngine
 			}
 			t.rotation = m_RootRotation;
 			CharacterController body = GetComponent<CharacterController>();
-			if (body != null && body.enabled) body.Move(m_DeltaPosition);
+			// A body above the ground plane drops under gravity, as the engine's physics would let it.
+			if (body != null && body.enabled) body.Move(body.isGrounded ? m_DeltaPosition : m_DeltaPosition + Physics.gravity * dt);
 			else t.position = m_RootPosition;
 		}
 	}
