@@ -14,12 +14,7 @@ public class GameJobsTests
 
 	static List<string> ScreenUntil(GameProcess client, string line, bool shown = true, int seconds = 15)
 	{
-		var end = DateTime.Now.AddSeconds(seconds);
-		var screen = client.Screen();
-		while (screen.Any(l => l.StartsWith(line)) != shown && DateTime.Now < end) {
-			Thread.Sleep(300);
-			screen = client.Screen();
-		}
+		var screen = client.ScreenUntil(s => s.Any(l => l.StartsWith(line)) == shown, seconds);
 		Assert.Equal(shown, screen.Any(l => l.StartsWith(line)));
 		return screen;
 	}

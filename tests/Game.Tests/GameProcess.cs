@@ -95,6 +95,18 @@ public sealed class GameProcess : IDisposable
 		throw new Xunit.Sdk.XunitException("no screen in:\n" + string.Join("\n", seen.TakeLast(60)));
 	}
 
+	// Prints the screen until done holds or the seconds pass; returns the last screen.
+	public List<string> ScreenUntil(Func<List<string>, bool> done, int seconds = 15)
+	{
+		var end = DateTime.Now.AddSeconds(seconds);
+		var screen = Screen();
+		while (!done(screen) && DateTime.Now < end) {
+			Thread.Sleep(300);
+			screen = Screen();
+		}
+		return screen;
+	}
+
 	public void Dispose()
 	{
 		try {

@@ -8,17 +8,6 @@ public class MenuJobsTests
 	// A later start (not the first): nobody is signed in and the system language is not taken again.
 	const string LaterRun = "{\"ExecutionCount\": 1";
 
-	static List<string> ScreenUntil(GameProcess client, Func<List<string>, bool> done, int seconds = 15)
-	{
-		var end = DateTime.Now.AddSeconds(seconds);
-		var screen = client.Screen();
-		while (!done(screen) && DateTime.Now < end) {
-			Thread.Sleep(300);
-			screen = client.Screen();
-		}
-		return screen;
-	}
-
 	[Fact]
 	public void MainMenuOpensInTheSystemLanguageWithATip()
 	{
@@ -50,7 +39,7 @@ public class MenuJobsTests
 		Assert.Contains(screen, l => l.StartsWith("Canvas/UiProgress"));
 		Assert.DoesNotContain(screen, l => l.StartsWith("Canvas/UiLogin") || l.StartsWith("Canvas/UiMessageBox"));
 		// No server listens: the connection fails and the menu scene is loaded again.
-		screen = ScreenUntil(client, s => !s.Any(l => l.StartsWith("Canvas/UiProgress")));
+		screen = client.ScreenUntil(s => !s.Any(l => l.StartsWith("Canvas/UiProgress")));
 		Assert.DoesNotContain(screen, l => l.StartsWith("Canvas/UiProgress"));
 		Assert.Contains("Canvas/MainMenu/PlayButton | (button)", screen);
 		Assert.Equal(3, (int)client.QuitAndReadPrefs()["ExecutionCount"]);
@@ -86,7 +75,7 @@ public class MenuJobsTests
 		Assert.Contains("Canvas/UiMessageBox/Text | The purchase could not be completed.", screen);
 		client.Send("tap Canvas/UiMessageBox/CheckButton", "tap Canvas/UiStore/CloseButton", "tap Canvas/MainMenu/RestoreButton");
 		client.Expect("Purchasing: restore found no purchases");
-		Assert.DoesNotContain(ScreenUntil(client, s => !s.Any(l => l.StartsWith("Canvas/UiProgress")), 5), l => l.StartsWith("Canvas/UiProgress"));
+		Assert.DoesNotContain(client.ScreenUntil(s => !s.Any(l => l.StartsWith("Canvas/UiProgress")), 5), l => l.StartsWith("Canvas/UiProgress"));
 		Assert.Equal("0,", (string)client.QuitAndReadPrefs()["UnlockSkins"]);
 	}
 

@@ -15,16 +15,7 @@ public class WorldJobsTests
 	const string Join = "Canvas/UiFlockChoice/Scroll/Content/UiFlockListItem/JoinButton";
 	const string Members = "Canvas/MemberStatusGroup/Content/UiMemberStatus/Text | ";
 
-	internal static List<string> Until(GameProcess client, Func<List<string>, bool> done, int seconds = 15)
-	{
-		var end = DateTime.Now.AddSeconds(seconds);
-		var screen = client.Screen();
-		while (!done(screen) && DateTime.Now < end) {
-			Thread.Sleep(300);
-			screen = client.Screen();
-		}
-		return screen;
-	}
+	internal static List<string> Until(GameProcess client, Func<List<string>, bool> done, int seconds = 15) => client.ScreenUntil(done, seconds);
 
 	internal static List<string> Until(GameProcess client, string line, int seconds = 15)
 	{
