@@ -66,8 +66,6 @@ public class FightJobsTests
 		Assert.DoesNotContain(over, l => l.StartsWith("Canvas/GameController/"));
 	}
 
-	// Eating is not staged: the meat is thrown 1.5 to 3 units from the kill at random, the Eat button's reach is about 2, and
-	// the screen shows no position to walk the player onto it.
 	[Fact]
 	public void AKillDropsMeatOfTheNpcsLevel()
 	{
@@ -81,6 +79,36 @@ public class FightJobsTests
 			int level = int.Parse(screen.Single(l => l.StartsWith("Meat/Hud/NpcHud/Level | ")).Split(" | ")[1]);
 			Assert.Contains("Meat/Hud/NpcHud/Name | " + (level < 10 ? level * 100 + "g" : "1.0kg"), screen);
 			Assert.Contains("Canvas/Score | " + level * 3, screen);
+		}
+	}
+
+	// The meat lands 1.5 to 3 units from the kill, maybe out of the Eat button's reach: short pushes of the joystick walk the
+	// player round the kill in a growing square until the button lights (or small meat goes at once); eating raises the level.
+	[Fact]
+	public void TheJoystickWalksToTheMeatAndEatingRaisesTheLevel()
+	{
+		const string Joystick = "Canvas/GameController/Joystick", Eat = "Canvas/GameController/ActionButton";
+		int port = GameProcess.FreePort();
+		using var server = GameProcess.ServerWith(port, "-development");
+		var (ann, bob) = OnARabbit(port);
+		using (ann) using (bob) {
+			Attack(bob, true);
+			var screen = Until(bob, "Meat/Hud/NpcHud/Name");
+			bool Grown(List<string> s) => s.Any(l => Regex.IsMatch(l, @"^PlayerWolf/Hud/PlayerHud/Level \| ([2-9]|\d\d)$"));
+			Assert.False(Grown(screen));
+			Thread.Sleep(2000); // the thrown meat lands
+			screen = bob.Screen();
+			var steps = new[] { (40, 0), (0, 40), (-40, 0), (0, -40) };
+			for (int leg = 0, turn = 1; leg < 24 && !screen.Contains(Eat + " | (button)") && !Grown(screen); leg++, turn = leg / 2 + 1)
+				for (int i = 0; i < turn && !screen.Contains(Eat + " | (button)") && !Grown(screen); i++) {
+					var (x, y) = steps[leg % 4];
+					bob.Send("drag " + Joystick + " " + (300 + x) + " " + (250 + y), "wait 0.15", "release " + Joystick, "wait 0.1");
+					screen = bob.Screen();
+				}
+			bob.Send("press " + Eat);
+			screen = Until(bob, Grown, 30);
+			bob.Send("release " + Eat);
+			Assert.True(Grown(screen), string.Join("\n", screen.Where(l => l.Contains("PlayerHud") || l.Contains("Action") || l.StartsWith("Meat/"))));
 		}
 	}
 
