@@ -21,8 +21,7 @@ public class FightJobsTests
 	// A development server of a build whose Game scene puts its four start positions on the first: flock makers meet there.
 	static GameProcess ServerAtOneStart(int port)
 	{
-		GameProcess.ClientOf(port, "-scene None").Dispose();
-		var scene = Path.Combine(Path.GetTempPath(), "player-" + Environment.ProcessId + "-" + port, "Scenes/Game.json");
+		var scene = Path.Combine(GameProcess.BuildFor(port), "Scenes/Game.json");
 		File.WriteAllText(scene, Regex.Replace(File.ReadAllText(scene), @"\[[46]00,0,[36][28]0\]", "[400,0,320]"));
 		return GameProcess.ClientOfIn(port, GameProcess.NewPrefs("{}"), "-server -port " + port + " -development");
 	}

@@ -137,8 +137,9 @@ public sealed class GameProcess : IDisposable
 		return Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Prefs, "prefs.json")));
 	}
 
-	// A development client of a player build whose MainMenu scene points it at the port (the build's server setting).
-	public static GameProcess ClientOf(int port, string args = "-development", string env = null)
+	// A copy of the player build whose MainMenu scene points its development client at the port (the build's server
+	// setting), made once per port; returns its folder.
+	public static string BuildFor(int port)
 	{
 		var dir = Path.Combine(Path.GetTempPath(), "player-" + Environment.ProcessId + "-" + port);
 		if (!Directory.Exists(dir)) {
@@ -150,9 +151,12 @@ public sealed class GameProcess : IDisposable
 			var scene = Path.Combine(dir, "Scenes/MainMenu.json");
 			File.WriteAllText(scene, File.ReadAllText(scene).Replace("\"networkPort\":7777", "\"networkPort\":" + port));
 		}
-		var prefs = Directory.CreateTempSubdirectory("prefs").FullName;
-		return new GameProcess(Path.Combine(dir, "Player.dll"), args + " -prefs " + prefs, env) { Prefs = prefs };
+		return dir;
 	}
+
+	// A development client of the build pointed at the port.
+	public static GameProcess ClientOf(int port, string args = "-development", string env = null) =>
+		ClientOfIn(port, Directory.CreateTempSubdirectory("prefs").FullName, args, env);
 
 	static string FindRoot()
 	{
@@ -162,13 +166,9 @@ public sealed class GameProcess : IDisposable
 		return dir.FullName;
 	}
 
-	// As ClientOf (a development client of a build pointed at the port), started on an existing PlayerPrefs folder.
-	public static GameProcess ClientOfIn(int port, string prefs, string args = "-development")
-	{
-		ClientOf(port, "-scene None").Dispose();
-		var dll = Path.Combine(Path.GetTempPath(), "player-" + Environment.ProcessId + "-" + port, "Player.dll");
-		return new GameProcess(dll, args + " -prefs " + prefs) { Prefs = prefs };
-	}
+	// As ClientOf, started on an existing PlayerPrefs folder.
+	public static GameProcess ClientOfIn(int port, string prefs, string args = "-development", string env = null) =>
+		new(Path.Combine(BuildFor(port), "Player.dll"), args + " -prefs " + prefs, env) { Prefs = prefs };
 
 	// A shell script run as root in a network namespace of its own with only loopback up (unshare -n), where the fixed
 	// ports of the scenes (7777, 8750) are free and no global IPv6 address is seen; $PLAYER and $BACKEND are the two
