@@ -4,9 +4,9 @@ using static Game.Tests.WorldJobsTests;
 
 namespace Game.Tests;
 
-// The jobs of a fight and what follows it (11, 12, 19): a development server per test and development clients
-// pointed at it, driven by keys and taps. A member of a flock (start level 1) enters on a rabbit of a herd; the clients
-// show every NPC but no position, so what a player reaches is told by hp, meat and buttons.
+// Dashing and the jobs of a fight and what follows it (10, 11, 12, 19): a development server per test and development
+// clients pointed at it, driven by keys, taps and the joystick. A member of a flock (start level 1) enters on a rabbit
+// of a herd; the screen tells where each world-space HUD stands, so a test steers toward an NPC or the meat.
 public class FightJobsTests
 {
 	const string GameOver = "Canvas/UiGameOver/";
@@ -18,11 +18,12 @@ public class FightJobsTests
 		return (master, Enter(port, "Bob", "Wolf", null));
 	}
 
-	// A development server of a build whose Game scene puts its four start positions on the first: flock makers meet there.
-	static GameProcess ServerAtOneStart(int port)
+	// A development server of a build whose Game scene puts its four start positions on one (the first, or at): flock
+	// makers meet there.
+	static GameProcess ServerAtOneStart(int port, string at = "[400,0,320]")
 	{
 		var scene = Path.Combine(GameProcess.BuildFor(port), "Scenes/Game.json");
-		File.WriteAllText(scene, Regex.Replace(File.ReadAllText(scene), @"\[[46]00,0,[36][28]0\]", "[400,0,320]"));
+		File.WriteAllText(scene, Regex.Replace(File.ReadAllText(scene), @"\[[46]00,0,[36][28]0\]", at));
 		return GameProcess.ClientOfIn(port, GameProcess.NewPrefs("{}"), "-server -port " + port + " -development");
 	}
 
@@ -65,6 +66,53 @@ public class FightJobsTests
 		Assert.DoesNotContain(over, l => l.StartsWith("Canvas/GameController/"));
 	}
 
+	// Where a world-space canvas stands on the screen: (x, z).
+	static (float x, float z) At(string line)
+	{
+		var at = line.Split(" | at ")[1].Split(' ').Select(float.Parse).ToArray();
+		return (at[0], at[1]);
+	}
+
+	// Holding Dash empties part of the stamina bar; let go, the bar fills again after the recovery delay.
+	[Fact]
+	public void DashingSpendsStaminaThatComesBack()
+	{
+		const string Bar = "PlayerWolf/Hud/PlayerHud/StaminaBar", Dash = "Canvas/GameController/DashButton";
+		int port = GameProcess.FreePort();
+		using var server = GameProcess.ServerWith(port, "-development");
+		using var ann = Enter(port, "Ann", "Wolf", "Pack");
+		bool Spent(List<string> s) => s.Any(l => l.StartsWith(Bar + " | fill "));
+		Assert.False(Spent(ann.Screen()));
+		ann.Send("press " + Dash, "wait 3", "release " + Dash);
+		Assert.True(Spent(Until(ann, Spent)));
+		Assert.False(Spent(Until(ann, s => !Spent(s), 20)));
+	}
+
+	// The member walks (by the joystick, toward the nearest moose) into an attack herd and hits it: the herd chases it
+	// and strikes back, taking its hp.
+	[Fact]
+	public void AnAttackHerdStrikesBackAtItsHitter()
+	{
+		const string Hp = "PlayerWolf/Hud/PlayerHud/Hp | ";
+		int port = GameProcess.FreePort();
+		using var server = ServerAtOneStart(port, "[650,0,170]");
+		using var ann = AtStart(port, "Ann", "Wolf", "Pack");
+		var screen = ann.Screen();
+		string full = screen.Single(l => l.StartsWith(Hp));
+		bool Struck(List<string> s) => !s.Contains(full);
+		for (int i = 0; i < 300 && !Struck(screen); i++) {
+			var me = At(screen.Single(l => l.StartsWith("PlayerWolf/Hud | at ")));
+			var moose = screen.Where(l => l.StartsWith("Moose/Hud | at ")).Select(At)
+				.MinBy(m => (m.x - me.x) * (m.x - me.x) + (m.z - me.z) * (m.z - me.z));
+			if (MathF.Sqrt((moose.x - me.x) * (moose.x - me.x) + (moose.z - me.z) * (moose.z - me.z)) > 1.5f)
+				Walk(ann, moose.x - me.x, moose.z - me.z);
+			else
+				Attack(ann);
+			screen = ann.Screen();
+		}
+		Assert.True(Struck(screen));
+	}
+
 	[Fact]
 	public void AKillDropsMeatOfTheNpcsLevel()
 	{
@@ -81,29 +129,47 @@ public class FightJobsTests
 		}
 	}
 
-	// The meat lands 1.5 to 3 units from the kill, maybe out of the Eat button's reach: short pushes of the joystick walk the
-	// player round the kill in a growing square until the button lights (or small meat goes at once); eating raises the level.
+	// Pushes the joystick for a moment toward (x, z) on the ground.
+	static void Walk(GameProcess client, float x, float z, float seconds = 0.2f)
+	{
+		const string Joystick = "Canvas/GameController/Joystick";
+		float d = MathF.Max(MathF.Sqrt(x * x + z * z), 0.01f);
+		client.Send("drag " + Joystick + " " + (300 + 40 * x / d) + " " + (250 + 40 * z / d), "wait " + seconds, "release " + Joystick);
+	}
+
+	// Where the player of the nick stands: its HUD canvas comes just before its name.
+	static (float x, float z) Where(List<string> screen, string nick)
+	{
+		int name = screen.FindIndex(l => l.EndsWith("/Hud/PlayerHud/Name | " + nick));
+		return At(screen.Take(name).Last(l => l.Contains("/Hud | at ")));
+	}
+
+	// The player walks away from the meat of its kill, out of the Eat button's reach, then the joystick takes it back
+	// until the button lights; eating raises the level.
 	[Fact]
 	public void TheJoystickWalksToTheMeatAndEatingRaisesTheLevel()
 	{
-		const string Joystick = "Canvas/GameController/Joystick", Eat = "Canvas/GameController/ActionButton";
+		const string Eat = "Canvas/GameController/ActionButton";
 		int port = GameProcess.FreePort();
 		using var server = GameProcess.ServerWith(port, "-development");
 		var (ann, bob) = OnARabbit(port);
 		using (ann) using (bob) {
 			Attack(bob, true);
-			var screen = Until(bob, "Meat/Hud/NpcHud/Name");
+			var screen = Until(bob, "Meat/Hud | at ");
 			bool Grown(List<string> s) => s.Any(l => Regex.IsMatch(l, @"^PlayerWolf/Hud/PlayerHud/Level \| ([2-9]|\d\d)$"));
 			Assert.False(Grown(screen));
 			Thread.Sleep(2000); // the thrown meat lands
 			screen = bob.Screen();
-			var steps = new[] { (40, 0), (0, 40), (-40, 0), (0, -40) };
-			for (int leg = 0, turn = 1; leg < 24 && !screen.Contains(Eat + " | (button)") && !Grown(screen); leg++, turn = leg / 2 + 1)
-				for (int i = 0; i < turn && !screen.Contains(Eat + " | (button)") && !Grown(screen); i++) {
-					var (x, y) = steps[leg % 4];
-					bob.Send("drag " + Joystick + " " + (300 + x) + " " + (250 + y), "wait 0.15", "release " + Joystick, "wait 0.1");
-					screen = bob.Screen();
-				}
+			var meat = At(screen.Single(l => l.StartsWith("Meat/Hud | at ")));
+			var me = Where(screen, "Bob");
+			Walk(bob, me.x - meat.x, me.z - meat.z, 1.5f);
+			screen = Until(bob, s => !s.Contains(Eat + " | (button)"), 5);
+			Assert.DoesNotContain(Eat + " | (button)", screen);
+			for (int i = 0; i < 50 && !screen.Contains(Eat + " | (button)"); i++) {
+				me = Where(screen, "Bob");
+				Walk(bob, meat.x - me.x, meat.z - me.z);
+				screen = bob.Screen();
+			}
 			bob.Send("press " + Eat);
 			screen = Until(bob, Grown, 30);
 			bob.Send("release " + Eat);

@@ -161,7 +161,7 @@ public class GameJobsTests
 		Assert.DoesNotContain(refused, l => l.StartsWith("Canvas/GameController"));
 	}
 
-	// Position, stamina and experience are bars and transforms that the text screen does not show: the HUD's texts are checked.
+	// The HUD's texts (its bars are checked where they move: stamina by dashing, hp by a fight).
 	[Fact]
 	public void TheHudShowsNameFlockStartLevelAndHp()
 	{

@@ -250,6 +250,17 @@ namespace UnityEngine
 		{
 			var parts = new List<string> { path };
 			bool shown = false;
+			var canvas = go.GetComponent<Canvas>();
+			if (canvas != null && canvas.renderMode == RenderMode.WorldSpace) {
+				Vector3 at = go.transform.position;
+				parts.Add(string.Format(CultureInfo.InvariantCulture, "at {0:0.0} {1:0.0}", at.x, at.z));
+				shown = true;
+			}
+			var image = go.GetComponent<Image>();
+			if (image != null && image.enabled && image.fillAmount < 1f) {
+				parts.Add(string.Format(CultureInfo.InvariantCulture, "fill {0:0.00}", image.fillAmount));
+				shown = true;
+			}
 			var text = go.GetComponent<Text>();
 			if (text != null && text.enabled) {
 				parts.Add(text.text.Replace("\n", "\\n"));
