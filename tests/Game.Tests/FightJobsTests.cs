@@ -66,13 +66,6 @@ public class FightJobsTests
 		Assert.DoesNotContain(over, l => l.StartsWith("Canvas/GameController/"));
 	}
 
-	// Where a world-space canvas stands on the screen: (x, z).
-	static (float x, float z) At(string line)
-	{
-		var at = line.Split(" | at ")[1].Split(' ').Select(float.Parse).ToArray();
-		return (at[0], at[1]);
-	}
-
 	// Holding Dash empties part of the stamina bar; let go, the bar fills again after the recovery delay.
 	[Fact]
 	public void DashingSpendsStaminaThatComesBack()
@@ -101,11 +94,11 @@ public class FightJobsTests
 		string full = screen.Single(l => l.StartsWith(Hp));
 		bool Struck(List<string> s) => !s.Contains(full);
 		for (int i = 0; i < 300 && !Struck(screen); i++) {
-			var me = At(screen.Single(l => l.StartsWith("PlayerWolf/Hud | at ")));
-			var moose = screen.Where(l => l.StartsWith("Moose/Hud | at ")).Select(At)
-				.MinBy(m => (m.x - me.x) * (m.x - me.x) + (m.z - me.z) * (m.z - me.z));
-			if (MathF.Sqrt((moose.x - me.x) * (moose.x - me.x) + (moose.z - me.z) * (moose.z - me.z)) > 1.5f)
-				Walk(ann, moose.x - me.x, moose.z - me.z);
+			var me = Where(screen, "Ann");
+			var (x, z) = screen.Where(l => l.StartsWith("Moose/Hud | at ")).Select(At)
+				.Select(m => (x: m.x - me.x, z: m.z - me.z)).MinBy(d => d.x * d.x + d.z * d.z);
+			if (x * x + z * z > 1.5f * 1.5f)
+				Walk(ann, x, z);
 			else
 				Attack(ann);
 			screen = ann.Screen();
@@ -135,6 +128,13 @@ public class FightJobsTests
 		const string Joystick = "Canvas/GameController/Joystick";
 		float d = MathF.Max(MathF.Sqrt(x * x + z * z), 0.01f);
 		client.Send("drag " + Joystick + " " + (300 + 40 * x / d) + " " + (250 + 40 * z / d), "wait " + seconds, "release " + Joystick);
+	}
+
+	// Where a world-space canvas stands on the screen: (x, z).
+	static (float x, float z) At(string line)
+	{
+		var at = line.Split(" | at ")[1].Split(' ').Select(float.Parse).ToArray();
+		return (at[0], at[1]);
 	}
 
 	// Where the player of the nick stands: its HUD canvas comes just before its name.
