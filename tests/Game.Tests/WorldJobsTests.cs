@@ -189,6 +189,39 @@ public class WorldJobsTests
 	}
 
 	[Fact]
+	public void AFirstTimePlayerTapsThroughTheGuideOnTheScreenAndIsUnhitableUntilItEnds()
+	{
+		const string Box = "GameScene/UiMessageBox/";
+		int port = GameProcess.FreePort();
+		using var server = GameProcess.ServerWith(port, "-development");
+		// A bot keeps the server up (it ends when left empty) for the next start.
+		using var bot = GameProcess.Client("-bot -port " + port);
+		using var ann = GameProcess.ClientOfIn(port, GameProcess.NewPrefs("{\"ExecutionCount\": 1}"));
+		ann.Send("wait 1", "tap Canvas/MainMenu/PlayButton", "type Canvas/UiLogin/NickName Ann", "tap Canvas/UiLogin/LoginButton",
+			"tap Canvas/UiMessageBox/CheckButton");
+		Until(ann, Box + "Text | Choose your animal and its skin.");
+		ann.Send("tap " + Box + "CheckButton", "tap Canvas/UiAnimalChoice/Wolf/Choice", "tap Canvas/UiSkillChoice/NextButton");
+		Until(ann, Box + "Text | Make your own flock: enter a name and tap Make.");
+		ann.Send("tap " + Box + "CheckButton");
+		Until(ann, Box + "Text | Or pick a flock from the list and join it.");
+		ann.Send("tap " + Box + "CheckButton", "type Canvas/UiFlockMake/NameInput Pack", "tap Canvas/UiFlockMake/MakeButton");
+		foreach (var step in new[] { "Move with the joystick.", "Hunt animals with the attack button.", "Eat the meat they drop to level up." }) {
+			Until(ann, Box + "Text | " + step);
+			ann.Send("tap " + Box + "CheckButton");
+		}
+		Until(ann, Box + "Text | Watch out for other flocks. Good luck!");
+		Assert.True(Becomes(ann, "PlayerWolf/Hud/PlayerHud/Unhitable"));
+		ann.Send("tap " + Box + "CheckButton");
+		Assert.True(Becomes(ann, "PlayerWolf/Hud/PlayerHud/Unhitable", false));
+		Assert.Equal(1, (int)ann.QuitAndReadPrefs()["GameGuide"]);
+
+		using var again = GameProcess.ClientOfIn(port, ann.Prefs);
+		again.Send("wait 1", "tap Canvas/MainMenu/PlayButton", "type Canvas/UiLogin/NickName Ann", "tap Canvas/UiLogin/LoginButton",
+			"tap Canvas/UiMessageBox/CheckButton");
+		Assert.DoesNotContain(Until(again, "Canvas/UiAnimalChoice/Title"), l => l.StartsWith(Box));
+	}
+
+	[Fact]
 	public void QuittingMidGameCostsTenLevelsAtTheNextStart()
 	{
 		int port = GameProcess.FreePort();
