@@ -61,6 +61,9 @@ public class ServerJobsTests
 		bot.Send("quit");
 		server.Expect("TerminateGameSession.");
 		server.Expect("Log Copy");
+		// The server's world runs on the server only: not in the bot, which quits cleanly.
+		Assert.Throws<Xunit.Sdk.XunitException>(() => bot.Expect("Now =", 2));
+		Assert.Throws<Xunit.Sdk.XunitException>(() => bot.Expect("Exception", 1));
 		// The copy is named by the port and the time, in the working folder (the player's).
 		var dir = Path.Combine(GameProcess.Root, "examples/Player/bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0");
 		string copy = null;

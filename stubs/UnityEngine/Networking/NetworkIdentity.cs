@@ -14,6 +14,8 @@ namespace UnityEngine.Networking
 		byte[][][] m_LastSent;
 		internal bool isSceneObject;
 
+		public bool serverOnly;
+
 		public NetworkInstanceId netId { get; internal set; }
 
 		public bool isServer { get; internal set; }
@@ -46,6 +48,13 @@ namespace UnityEngine.Networking
 			if (!netId.IsEmpty() && objects.TryGetValue(netId, out identity) && identity != null)
 				return identity;
 			return null;
+		}
+
+		// As UNet: a server-only scene object is never spawned on a client, so there it stays inactive.
+		void Awake()
+		{
+			if (serverOnly && !NetworkServer.active)
+				gameObject.SetActive(false);
 		}
 
 		void OnDestroy()

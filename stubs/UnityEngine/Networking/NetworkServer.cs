@@ -241,6 +241,8 @@ namespace UnityEngine.Networking
 
 		static void SendSpawnMessage(NetworkIdentity identity, NetworkConnection conn)
 		{
+			if (identity.serverOnly)
+				return;
 			GameObject go = identity.gameObject;
 			var w = new NetworkWriter();
 			w.StartMessage(MsgType.ObjectSpawn);
