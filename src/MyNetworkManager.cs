@@ -16,12 +16,7 @@ public class MyNetworkManager : NetworkManager
 	{
 		var gameMode = Util.Get.GameModeOnServer();
 
-		var controllers = conn.playerControllers;
-		if (controllers.Count > 0 && controllers[0].gameObject != null)
-		{
-			gameMode.OnPlayerDestroyed(controllers[0].gameObject);
-		}
-
+		// The session is removed first: destroying the last player terminates the game session.
 		string sessionId;
 		if (gameMode.playerSessionIds.TryGetValue(conn.connectionId, out sessionId))
 		{
@@ -30,6 +25,12 @@ public class MyNetworkManager : NetworkManager
 				GameLiftPipeClient.instance.RemovePlayerSession(sessionId);
 			}
 			gameMode.playerSessionIds.Remove(conn.connectionId);
+		}
+
+		var controllers = conn.playerControllers;
+		if (controllers.Count > 0 && controllers[0].gameObject != null)
+		{
+			gameMode.OnPlayerDestroyed(controllers[0].gameObject);
 		}
 
 		// Destroys the player's objects, so a second call for the same connection finds nothing.

@@ -90,8 +90,11 @@ public class ServerJobsTests
 		var accept = backend.Expect("Agent " + port + ": Accept ");
 		var session = accept.Split(' ')[3];
 		Assert.Contains("[1 active: " + session, accept);
+		bot.Expect("Analytics: StartGame");
 		bot.Send("quit");
-		Assert.Contains("[0 active", backend.Expect("Agent " + port + ": Remove " + session));
+		var remove = backend.Expect("Agent " + port + ": Remove " + session);
+		Assert.DoesNotContain("(unknown)", remove);
+		Assert.Contains("[0 active", remove);
 		backend.Expect("Agent " + port + ": Terminate game session");
 	}
 
