@@ -196,9 +196,10 @@ public class WorldJobsTests
 		using var server = GameProcess.ServerWith(port, "-development");
 		// A bot keeps the server up (it ends when left empty) for the next start.
 		using var bot = GameProcess.Client("-bot -port " + port);
+		var signIn = new[] { "wait 1", "tap Canvas/MainMenu/PlayButton", "type Canvas/UiLogin/NickName Ann", "tap Canvas/UiLogin/LoginButton",
+			"tap Canvas/UiMessageBox/CheckButton" };
 		using var ann = GameProcess.ClientOfIn(port, GameProcess.NewPrefs("{\"ExecutionCount\": 1}"));
-		ann.Send("wait 1", "tap Canvas/MainMenu/PlayButton", "type Canvas/UiLogin/NickName Ann", "tap Canvas/UiLogin/LoginButton",
-			"tap Canvas/UiMessageBox/CheckButton");
+		ann.Send(signIn);
 		Until(ann, Box + "Text | Choose your animal and its skin.");
 		ann.Send("tap " + Box + "CheckButton", "tap Canvas/UiAnimalChoice/Wolf/Choice", "tap Canvas/UiSkillChoice/NextButton");
 		Until(ann, Box + "Text | Make your own flock: enter a name and tap Make.");
@@ -216,8 +217,7 @@ public class WorldJobsTests
 		Assert.Equal(1, (int)ann.QuitAndReadPrefs()["GameGuide"]);
 
 		using var again = GameProcess.ClientOfIn(port, ann.Prefs);
-		again.Send("wait 1", "tap Canvas/MainMenu/PlayButton", "type Canvas/UiLogin/NickName Ann", "tap Canvas/UiLogin/LoginButton",
-			"tap Canvas/UiMessageBox/CheckButton");
+		again.Send(signIn);
 		Assert.DoesNotContain(Until(again, "Canvas/UiAnimalChoice/Title"), l => l.StartsWith(Box));
 	}
 
