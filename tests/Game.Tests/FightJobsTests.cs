@@ -118,7 +118,9 @@ public class FightJobsTests
 			var screen = Until(bob, "Meat/Hud/NpcHud/Name");
 			int level = int.Parse(screen.Single(l => l.StartsWith("Meat/Hud/NpcHud/Level | ")).Split(" | ")[1]);
 			Assert.Contains("Meat/Hud/NpcHud/Name | " + (level < 10 ? level * 100 + "g" : "1.0kg"), screen);
-			Assert.Contains("Canvas/Score | " + level * 3, screen);
+			// The score comes in its own message after the meat's spawn.
+			string score = "Canvas/Score | " + level * 3;
+			Assert.Contains(score, Until(bob, s => s.Contains(score)));
 		}
 	}
 
