@@ -194,8 +194,6 @@ public class WorldJobsTests
 		const string Box = "GameScene/UiMessageBox/";
 		int port = GameProcess.FreePort();
 		using var server = GameProcess.ServerWith(port, "-development");
-		// A bot keeps the server up (it ends when left empty) for the next start.
-		using var bot = GameProcess.Client("-bot -port " + port);
 		var signIn = new[] { "wait 1", "tap Canvas/MainMenu/PlayButton", "type Canvas/UiLogin/NickName Ann", "tap Canvas/UiLogin/LoginButton",
 			"tap Canvas/UiMessageBox/CheckButton" };
 		using var ann = GameProcess.ClientOfIn(port, GameProcess.NewPrefs("{\"ExecutionCount\": 1}"));
@@ -214,6 +212,10 @@ public class WorldJobsTests
 		Assert.True(Becomes(ann, "PlayerWolf/Hud/PlayerHud/Unhitable"));
 		ann.Send("tap " + Box + "CheckButton");
 		Assert.True(Becomes(ann, "PlayerWolf/Hud/PlayerHud/Unhitable", false));
+		// A bot in the game keeps the server up (it ends when left empty) for the next start; started once the server's
+		// world is up, as its messages would find no handler before.
+		using var bot = GameProcess.Client("-bot -port " + port);
+		bot.Expect("Analytics: StartGame");
 		Assert.Equal(1, (int)ann.QuitAndReadPrefs()["GameGuide"]);
 
 		using var again = GameProcess.ClientOfIn(port, ann.Prefs);
