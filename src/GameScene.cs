@@ -380,9 +380,10 @@ public partial class GameScene : MonoBehaviour {
     }
 
     public void HidePingMarker() {
-        // Each child is returned to the pool first. DetachChildren then guarantees childCount is
-        // zero, so the next button press shows markers again.
-        for(int i = 0; i < pingTrans.childCount; i++) {
+        // Each child is returned to the pool, which takes it from pingTrans, so the loop runs from
+        // the last child. DetachChildren then guarantees childCount is zero, so the next button
+        // press shows markers again.
+        for(int i = pingTrans.childCount - 1; i >= 0; i--) {
             Transform t = pingTrans.GetChild(i);
             LeanPool.Despawn(t.gameObject, 0);
         }

@@ -103,6 +103,7 @@ public class WorldJobsTests
 		Assert.True(Active(ann, "Canvas/Minimap/UiSquareMarker"));
 		ann.Send("tap Canvas/PingMarkers/UiCircleMarker");
 		Assert.False(Active(ann, "Canvas/PingMarkers/UiCircleMarker"));
+		Assert.False(Active(ann, "UiCircleMarker"));
 		Assert.True(Becomes(bob, "Canvas/UiPingArrow"));
 		Assert.True(Becomes(ann, "Canvas/UiPingArrow"));
 		var cool = Until(ann, s => s.Contains("Canvas/GameController/PingButton"), 3);
