@@ -84,9 +84,9 @@ public class FlockChoice : MonoBehaviour
         }
     }
 
-    public void OnClickedJoinBtn(FlockListItem flockListItem, bool needPasswordCheck)
+    public void OnClickedJoinBtn(FlockListItem flockListItem, bool needPasswordCheck, string flockPassword = "")
     {
-        if(needPasswordCheck && flockListItem.password.Length > 0)
+        if(needPasswordCheck && flockListItem.isPrivate)
         {
             GameObject passwordCheckerObj = (GameObject)Instantiate(Resources.Load(StringConstants.UiPasswordChecker), GameObjectCache.instance.mainCanvas.transform);
             PasswordChecker passwordChecker = passwordCheckerObj.GetComponent<PasswordChecker>();
@@ -108,6 +108,7 @@ public class FlockChoice : MonoBehaviour
             selectedFlockSerial = flockListItem.flockSerial,
             startLevel = Get.StartLevel(),
             skillTypes = this.skillTypes,
+            flockPassword = flockPassword,
         };
         MyNetworkManager.instance.client.Send(1050, message);
 

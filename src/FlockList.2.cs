@@ -7,7 +7,7 @@ public class FlockInfo
 {
     public int serial;
     public string name;
-    public string password;
+    public bool isPrivate;
     public int[] memberLevels;
     public int[] memberSkinIndices;
     public string[] memberSkillTypes;
@@ -46,7 +46,7 @@ public class FlockListMessage : MessageBase
             var fi = new FlockInfo();
             fi.serial = f.serial;
             fi.name = f.name;
-            fi.password = f.password;
+            fi.isPrivate = f.password.Length > 0;
             fi.memberLevels = new int[mCnt];
             fi.memberSkinIndices = new int[mCnt];
             fi.memberSkillTypes = new string[mCnt];

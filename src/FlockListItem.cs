@@ -19,7 +19,7 @@ public class FlockListItem : MonoBehaviour
     [HideInInspector]
     public int flockSerial;
     [HideInInspector]
-    public string password;
+    public bool isPrivate;
 
 	void Start ()
     {
@@ -30,8 +30,8 @@ public class FlockListItem : MonoBehaviour
     {
         flockSerial = flockInfo.serial;
         flockNameText.text = flockInfo.name;
-        password = flockInfo.password;
-        privateImage.enabled = password.Length > 0;
+        isPrivate = flockInfo.isPrivate;
+        privateImage.enabled = isPrivate;
 
         int speechImageCount = speechImages.Length;
         int memberCount = flockInfo.memberLevels.Length;

@@ -9,7 +9,8 @@ public class GameStartFailedMessage : MessageBase
         NotExistFlock,
         FullFlock,
         MasterNotFound,
-        SpeedHack
+        SpeedHack,
+        PasswordNotMatch
     }
     public FailType failType;
 }

@@ -127,6 +127,10 @@ public class MessageHandlerOnServer
         {
             failType = GameStartFailedMessage.FailType.NotExistFlock;
         }
+        else if (flock.password != message.flockPassword)
+        {
+            failType = GameStartFailedMessage.FailType.PasswordNotMatch;
+        }
         else if (flock.members.Count >= Constants.maxPlayerFlockMemberCount)
         {
             failType = GameStartFailedMessage.FailType.FullFlock;

@@ -51,13 +51,8 @@ public class PasswordChecker : MonoBehaviour
 			Util.UI.PopupMessageBox(GameObjectCache.instance.mainCanvas, StringConstants.GetUserString("NotInputPassword"), null, null, string.Empty);
 			return;
 		}
-		else if(inputPassword != flockListItem.password)
-		{
-			Util.UI.PopupMessageBox(GameObjectCache.instance.mainCanvas, StringConstants.GetUserString("PasswordNotMatch"), null, null, string.Empty);
-			return;
-		}
 
-		FlockChoice.instance.OnClickedJoinBtn(flockListItem, needPasswordCheck:false);
+		FlockChoice.instance.OnClickedJoinBtn(flockListItem, needPasswordCheck:false, flockPassword:inputPassword);
 
 		OnClickedCloseBtn();
 	}

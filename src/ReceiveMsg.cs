@@ -30,6 +30,7 @@ public class StartFlockMemberMessage : MessageBase
     public int selectedFlockSerial;
     public int startLevel;
     public int[] skillTypes;
+    public string flockPassword;
 }
 
 public partial class NpcToPlayerHitMessage : MessageBase

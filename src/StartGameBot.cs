@@ -58,7 +58,7 @@ public class StartGameBot : MonoBehaviour
 		for (int i = 0; i < message.flockInfos.Length; i++)
 		{
 			FlockInfo info = message.flockInfos[i];
-			if (info.password.Length > 0 || info.memberLevels.Length >= Constants.maxPlayerFlockMemberCount)
+			if (info.isPrivate || info.memberLevels.Length >= Constants.maxPlayerFlockMemberCount)
 			{
 				continue;
 			}

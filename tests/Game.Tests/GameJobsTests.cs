@@ -143,9 +143,10 @@ public class GameJobsTests
 		Assert.Contains(List + "Member0/Speech/Level | Lv 1", list);
 		Assert.DoesNotContain(List + "Name | Gone", list);
 
+		// The server checks the password and refuses a wrong one with a fresh list.
 		joiner.Send("tap " + List + "JoinButton", "type Canvas/UiPasswordChecker/PasswordInput bad", "tap Canvas/UiPasswordChecker/JoinButton");
-		Assert.Contains("Canvas/UiMessageBox/Text | Wrong password.", joiner.Screen());
-		joiner.Send("tap Canvas/UiMessageBox/CheckButton", "type Canvas/UiPasswordChecker/PasswordInput pw", "tap Canvas/UiPasswordChecker/JoinButton");
+		ScreenUntil(joiner, "Canvas/UiMessageBox/Text | Wrong password.");
+		joiner.Send("tap Canvas/UiMessageBox/CheckButton", "tap " + List + "JoinButton", "type Canvas/UiPasswordChecker/PasswordInput pw", "tap Canvas/UiPasswordChecker/JoinButton");
 		var world = ScreenUntil(joiner, "Canvas/MemberStatusGroup/Content/UiMemberStatus/Text | Lv.1 Ann");
 		Assert.Contains("Canvas/MemberStatusGroup/Content/UiMemberStatus/Text | Lv.1 Tom", world);
 		Assert.Contains("Canvas/MemberStatusGroup/Content/UiMemberStatus/Text | Lv.1 Ann", world);

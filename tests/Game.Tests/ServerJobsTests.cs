@@ -304,14 +304,14 @@ public class ServerJobsTests
 	}
 
 	[Fact]
-	public void FlockJoinIsRefusedWhenTheFlockIsGoneFullOrWithoutItsMaster()
+	public void FlockJoinIsRefusedWhenTheFlockIsGoneFullWithoutItsMasterOrThePasswordIsWrong()
 	{
 		var mode = NewGameMode();
-		GameStartFailedMessage.FailType Join(int flockSerial, out FlockListMessage list)
+		GameStartFailedMessage.FailType Join(int flockSerial, out FlockListMessage list, string password = "")
 		{
 			var conn = new Recorder();
 			var writer = new NetworkWriter();
-			new StartFlockMemberMessage { animalType = PlayerAnimalType.Wolf, nickName = "joiner", selectedFlockSerial = flockSerial, startLevel = 1 }.Serialize(writer);
+			new StartFlockMemberMessage { animalType = PlayerAnimalType.Wolf, nickName = "joiner", selectedFlockSerial = flockSerial, startLevel = 1, flockPassword = password }.Serialize(writer);
 			Logged(() => MessageHandlerOnServer.OnStartFlockMember(new NetworkMessage { conn = conn, reader = new NetworkReader(writer) }));
 			Assert.Empty(conn.playerControllers);
 			list = (FlockListMessage)conn.sent[1];
@@ -332,6 +332,12 @@ public class ServerJobsTests
 		Assert.Equal(GameStartFailedMessage.FailType.FullFlock, Join(full.serial, out list));
 		Assert.Equal(new[] { "full" }, list.flockInfos.Select(f => f.name));
 		Assert.Equal(GameStartFailedMessage.FailType.MasterNotFound, Join(masterless.serial, out _));
+
+		var locked = mode.flockList.AddFlock("locked", "pw", Player(mode, "keeper", PlayerAnimalType.Wolf));
+		locked.AddMember(mode.players[^1]);
+		locked.ElectMaster();
+		Assert.Equal(GameStartFailedMessage.FailType.PasswordNotMatch, Join(locked.serial, out list, "bad"));
+		Assert.Equal(new[] { false, true }, list.flockInfos.Select(f => f.isPrivate));
 	}
 
 	[Fact]
