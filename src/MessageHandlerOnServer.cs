@@ -196,6 +196,9 @@ public class MessageHandlerOnServer
         if (hitMessage.attacker == null || hitMessage.defender == null)
             return;
 
+        if (hitMessage.defender.GetComponent<NetworkIdentity>().connectionToClient != netMsg.conn)
+            return;
+
         NpcInfo attackerInfo = hitMessage.attacker.GetComponent<NpcInfo>();
         PlayerInfo defenderInfo = hitMessage.defender.GetComponent<PlayerInfo>();
 

@@ -172,6 +172,14 @@ public partial class PlayerHit : NetworkBehaviour {
 		PlayerInfo defenderPlayerInfo = defender.GetComponent<PlayerInfo> ();
 		NpcInfo defenderNpcInfo = defender.GetComponent<NpcInfo> ();
 
+		if (!attackerPlayerInfo.IsDead () || !Util.Check.IsContainSkill (attackerPlayerInfo, Rallaren.SkillType.SuicideBomb)) {
+			return;
+		}
+
+		if ((defender.transform.position - attacker.transform.position).sqrMagnitude > Rallaren.Constants.suicideBombSqrRadius) {
+			return;
+		}
+
 		bool isPlayerDefender = (defenderPlayerInfo != null);
 		if (isPlayerDefender) {
 			if (defenderPlayerInfo.IsDead () || defenderPlayerInfo.unhitableType != UnhitableType.Hitable) {
@@ -185,6 +193,12 @@ public partial class PlayerHit : NetworkBehaviour {
 
 			// 서버와 클라의 거리 차이가 임계치를 초과하면.
 			if ((defender.transform.position - defenderPositionOnClient).sqrMagnitude > Rallaren.Constants.attackSqrDistanceLimit) {
+				return;
+			}
+
+			// 레벨 범위가 공격 불가능하거나, 어택링크가 아닌 경우
+			if (!Util.Check.IsAttackableLevelRange (attackerPlayerInfo.level, defenderPlayerInfo.level) &&
+				DateTime.Now > attackerPlayerInfo.attackLinkEndTime) {
 				return;
 			}
 		} else if (defenderNpcInfo.IsDead ()) {
@@ -225,6 +239,7 @@ public partial class PlayerHit : NetworkBehaviour {
 			if (elapsed > 4f) {
 				attackerPlayerInfo.SetLevel (1);
 				StartCoroutine (OnForcedExit (attackerPlayerInfo));
+				return;
 			}
 		}
 
