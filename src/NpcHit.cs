@@ -114,8 +114,8 @@ public class NpcHit : NetworkBehaviour
                     hash = AnimatorParamHash.attack
                 };
                 MyNetworkManager.instance.client.Send(1052, msg);
-                // Stays true until the OnAttackEnd animation event clears it, so one attack cannot
-                // retrigger before its animation finishes.
+                // Stays true until the OnAttackEnd animation event or a new target clears it, so one
+                // attack cannot retrigger before its animation finishes.
                 isAttacking = true;
 
                 lastAttackTime = Time.time;
@@ -130,6 +130,7 @@ public class NpcHit : NetworkBehaviour
     public void OnTraceTargetChanged(GameObject changed)
     {
         traceTarget = changed;
+        isAttacking = false;
 
         if (traceTarget == null)
         {

@@ -1,4 +1,7 @@
+using System.Reflection;
 using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.Networking;
 using Xunit;
 using static Game.Tests.WorldJobsTests;
 
@@ -198,5 +201,27 @@ public class FightJobsTests
 		ann.Send("tap " + GameOver + "ExitButton");
 		Until(ann, "Canvas/MainMenu/PlayButton");
 		ann.Expect("Social: reported 5 to ");
+	}
+
+	// An NPC whose target leaves in the middle of an attack (its end event then ignored) attacks again at its next target.
+	[Fact]
+	public void AnNpcAttacksAgainAfterItsTargetChangesMidAttack()
+	{
+		var npc = new GameObject("Moose");
+		npc.AddComponent<NpcInfo>();
+		var hit = npc.AddComponent<NpcHit>();
+		hit.charController = npc.AddComponent<CharacterController>();
+		var target = new GameObject("PlayerWolf");
+		target.AddComponent<NetworkIdentity>();
+		target.AddComponent<CharacterController>();
+		var attacking = typeof(NpcHit).GetField("isAttacking", BindingFlags.NonPublic | BindingFlags.Instance);
+
+		hit.OnTraceTargetChanged(target);
+		attacking.SetValue(hit, true);
+		hit.OnTraceTargetChanged(null);
+		hit.OnAttackEnd();
+		hit.OnTraceTargetChanged(target);
+
+		Assert.False((bool)attacking.GetValue(hit));
 	}
 }
