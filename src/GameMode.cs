@@ -126,7 +126,7 @@ public partial class GameMode : NetworkBehaviour
 		// indices and attack areas the rest, and Random.Range with ints excludes the upper bound,
 		// so every area can be picked. The new herd replaces the tracked goldenRabbitFlock, so
 		// only the latest one's position is broadcast.
-		if(ticks - lastGoldenRabbitGenTime.Ticks > Rallaren.Constants.goldenRabbitGenTerm)
+		if(defenceAreas != null && defenceAreas.Length + attackAreas.Length > 0 && ticks - lastGoldenRabbitGenTime.Ticks > Rallaren.Constants.goldenRabbitGenTerm)
 		{
 			int totalAreaCount = defenceAreas.Length + attackAreas.Length;
 			int random = Random.Range(0,totalAreaCount);

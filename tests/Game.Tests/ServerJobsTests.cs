@@ -259,6 +259,15 @@ public class ServerJobsTests
 		Assert.Equal(1, tiger.hackCount);
 	}
 
+	// With herds off (or no tagged areas) the golden rabbit's period passes with no area to pick, and the frame goes on.
+	[Fact]
+	public void GoldenRabbitPeriodPassesWithoutHerdAreas()
+	{
+		var mode = NewGameMode();
+		typeof(GameMode).GetField("lastGoldenRabbitGenTime", Any).SetValue(mode, DateTime.Now.AddTicks(-Constants.goldenRabbitGenTerm - 1));
+		Logged(() => Call(mode, "Update"));
+	}
+
 	[Fact]
 	public void RankTickDropsPlayersDeadIdleOrSilentTooLong()
 	{
