@@ -123,7 +123,7 @@ public class HierarchyScaler
         }
 
         var elem = xmlDoc.CreateElement(StringConstants.Scale);
-        elem.InnerText = bone.localScale.ToString();
+        elem.InnerText = bone.localScale.ToString("G9");
 
         m.AppendChild(elem);
     }
