@@ -160,8 +160,8 @@ public partial class Throwable : NetworkBehaviour
     {
         // A UNET hook replaces the automatic field assignment, so the field is set here.
         isVisible = changed;
-        mesh.SetActive(isVisible);
-        hud.SetActive(isVisible);
+        mesh.SetActive(isVisible && !StartGameBot.isBot);
+        hud.SetActive(isVisible && !StartGameBot.isBot);
     }
 
     public void OnIsCircleOn(bool changed)
