@@ -56,23 +56,23 @@ namespace Backend
 					case "Accept":
 						bool placed = sessions.reserved.Remove(argument);
 						sessions.active.Add(argument);
-						return "Accept " + argument + (placed ? "" : " (not placed by this backend)") + Count(sessions);
+						return "Accept " + argument + (placed ? "" : " (not placed by this backend)") + Summary(sessions);
 					case "Remove":
 						sessions.reserved.Remove(argument);
-						return "Remove " + argument + (sessions.active.Remove(argument) ? "" : " (unknown)") + Count(sessions);
+						return "Remove " + argument + (sessions.active.Remove(argument) ? "" : " (unknown)") + Summary(sessions);
 					case "Health":
-						return "Health process " + argument + Count(sessions);
+						return "Health process " + argument + Summary(sessions);
 					case "Terminate":
 						sessions.reserved.Clear();
 						sessions.active.Clear();
-						return "Terminate game session" + Count(sessions);
+						return "Terminate game session" + Summary(sessions);
 					default:
 						return "Unknown command " + command + ":" + argument;
 				}
 			}
 		}
 
-		private static string Count(ServerSessions sessions)
+		private static string Summary(ServerSessions sessions)
 		{
 			return " [" + sessions.active.Count + " active: " + string.Join(", ", sessions.active.OrderBy(id => id)) + "; " + sessions.reserved.Count + " reserved]";
 		}

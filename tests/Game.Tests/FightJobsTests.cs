@@ -7,7 +7,7 @@ using static Game.Tests.WorldJobsTests;
 
 namespace Game.Tests;
 
-// Dashing and the jobs of a fight and what follows it (10, 11, 12, 19): a development server per test and development
+// Dashing and the jobs of a fight and what follows it: a development server per test and development
 // clients pointed at it, driven by keys, taps and the joystick. A member of a flock (start level 1) enters on a rabbit
 // of a herd; the screen tells where each world-space HUD stands, so a test steers toward an NPC or the meat.
 public class FightJobsTests
@@ -145,8 +145,8 @@ public class FightJobsTests
 	// Where the player of the nick stands: its HUD canvas comes just before its name.
 	static (float x, float z) Where(List<string> screen, string nick)
 	{
-		int name = screen.FindIndex(l => l.EndsWith("/Hud/PlayerHud/Name | " + nick));
-		return At(screen.Take(name).Last(l => l.Contains("/Hud | at ")));
+		int nameLine = screen.FindIndex(l => l.EndsWith("/Hud/PlayerHud/Name | " + nick));
+		return At(screen.Take(nameLine).Last(l => l.Contains("/Hud | at ")));
 	}
 
 	// The player walks away from the meat of its kill, out of the Eat button's reach, then the joystick takes it back

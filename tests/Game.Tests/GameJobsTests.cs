@@ -4,13 +4,13 @@ using Xunit;
 
 namespace Game.Tests;
 
-// The game jobs 6-12: a dedicated server per test and development clients pointed at it, driven by taps;
+// The game jobs: a dedicated server per test and development clients pointed at it, driven by taps;
 // then the rules under them, run in this process.
 public class GameJobsTests
 {
 	// A later start with the first-play guide done.
 	const string Later = "{\"ExecutionCount\": 1, \"GameGuide\": 1";
-	const string Skins = "Canvas/UiAnimalChoice/", Skills = "Canvas/UiSkillChoice/", Make = "Canvas/UiFlockMake/", List = "Canvas/UiFlockChoice/Scroll/Content/UiFlockListItem/";
+	const string Skins = "Canvas/UiAnimalChoice/", Skills = "Canvas/UiSkillChoice/", Make = "Canvas/UiFlockMake/", ListItem = "Canvas/UiFlockChoice/Scroll/Content/UiFlockListItem/";
 
 	static List<string> ScreenUntil(GameProcess client, string line, bool shown = true, int seconds = 15)
 	{
@@ -139,23 +139,23 @@ public class GameJobsTests
 		ToFlocks(other, "Tiger");
 		MakeFlock(other, "Gone");
 		var list = ToFlocks(joiner);
-		Assert.Contains(List + "Name | Pack", list);
-		Assert.Contains(List + "Member0/Speech/Level | Lv 1", list);
-		Assert.DoesNotContain(List + "Name | Gone", list);
+		Assert.Contains(ListItem + "Name | Pack", list);
+		Assert.Contains(ListItem + "Member0/Speech/Level | Lv 1", list);
+		Assert.DoesNotContain(ListItem + "Name | Gone", list);
 
 		// The server checks the password and refuses a wrong one with a fresh list.
-		joiner.Send("tap " + List + "JoinButton", "type Canvas/UiPasswordChecker/PasswordInput bad", "tap Canvas/UiPasswordChecker/JoinButton");
+		joiner.Send("tap " + ListItem + "JoinButton", "type Canvas/UiPasswordChecker/PasswordInput bad", "tap Canvas/UiPasswordChecker/JoinButton");
 		ScreenUntil(joiner, "Canvas/UiMessageBox/Text | Wrong password.");
-		joiner.Send("tap Canvas/UiMessageBox/CheckButton", "tap " + List + "JoinButton", "type Canvas/UiPasswordChecker/PasswordInput pw", "tap Canvas/UiPasswordChecker/JoinButton");
+		joiner.Send("tap Canvas/UiMessageBox/CheckButton", "tap " + ListItem + "JoinButton", "type Canvas/UiPasswordChecker/PasswordInput pw", "tap Canvas/UiPasswordChecker/JoinButton");
 		var world = ScreenUntil(joiner, "Canvas/MemberStatusGroup/Content/UiMemberStatus/Text | Lv.1 Ann");
 		Assert.Contains("Canvas/MemberStatusGroup/Content/UiMemberStatus/Text | Lv.1 Tom", world);
 		Assert.Contains("Canvas/MemberStatusGroup/Content/UiMemberStatus/Text | Lv.1 Ann", world);
 
 		// Bob's tiger flock goes before he joins it: refused, with a fresh list.
-		Assert.Contains(List + "Name | Gone", ToFlocks(late, "Tiger"));
+		Assert.Contains(ListItem + "Name | Gone", ToFlocks(late, "Tiger"));
 		other.Send("quit");
 		Thread.Sleep(1500);
-		late.Send("tap " + List + "JoinButton");
+		late.Send("tap " + ListItem + "JoinButton");
 		late.Expect("NotExistFlock");
 		var refused = ScreenUntil(late, "Canvas/UiFlockChoice/Nothing");
 		Assert.Contains(refused, l => l.StartsWith("Canvas/UiMessageBox/Text | "));

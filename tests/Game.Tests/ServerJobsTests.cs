@@ -277,15 +277,15 @@ public class ServerJobsTests
 		Player(mode, "fresh", conn: fresh);
 		var d = Player(mode, "dead", conn: dead);
 		d.hp = 0;
-		d.deadTime = now.AddTicks(-Constants.disconnectionTermAfterDead - 10000000);
+		d.deadTime = now.AddTicks(-Constants.disconnectionTermAfterDead - TimeSpan.TicksPerSecond);
 		var n = Player(mode, "newlyDead", conn: newlyDead);
 		n.hp = 0;
 		n.deadTime = now;
-		Player(mode, "idle", conn: idle).lastActivityTime = now.AddTicks(-Constants.diveTimeoutTerm - 10000000);
+		Player(mode, "idle", conn: idle).lastActivityTime = now.AddTicks(-Constants.diveTimeoutTerm - TimeSpan.TicksPerSecond);
 		var dasher = Player(mode, "dashing", conn: dashing);
-		dasher.lastActivityTime = now.AddTicks(-Constants.diveTimeoutTerm - 10000000);
+		dasher.lastActivityTime = now.AddTicks(-Constants.diveTimeoutTerm - TimeSpan.TicksPerSecond);
 		dasher.gameObject.AddComponent<PlayerInput>().lastDashEndTime = now;
-		Player(mode, "silent", conn: silent).lastNetworkCheckTime = now.AddTicks(-Constants.networkCheckTimeoutTerm - 10000000);
+		Player(mode, "silent", conn: silent).lastNetworkCheckTime = now.AddTicks(-Constants.networkCheckTimeoutTerm - TimeSpan.TicksPerSecond);
 
 		Logged(() => Call(mode, "SendRankInfoToAll"));
 

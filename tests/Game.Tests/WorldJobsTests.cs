@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests;
 
-// The world jobs 13-32 (flock members, ping, chat, leaderboard, minimap, kill log, level jump, level-down, cheats, growing
+// The world jobs (flock members, ping, chat, leaderboard, minimap, kill log, level jump, level-down, cheats, growing
 // up, analytics): a development server per test and development clients pointed at it, driven by taps and keys; then the
 // rules under them, run in this process.
 public class WorldJobsTests

@@ -57,8 +57,7 @@ namespace UnityEngine.Networking
 			}
 			if (!ready)
 				Ready(readyConn);
-			var msg = new AddPlayerMessage { playerControllerId = playerControllerId };
-			return readyConn.Send(MsgType.AddPlayer, msg);
+			return readyConn.Send(MsgType.AddPlayer, new AddPlayerMessage { playerControllerId = playerControllerId });
 		}
 
 		internal static void HandleClientDisconnect(NetworkConnection conn)
@@ -121,7 +120,7 @@ namespace UnityEngine.Networking
 					Debug.LogError("Failed to spawn server object, did you forget to add it to the NetworkManager? path=" + path);
 					return;
 				}
-				go = (GameObject)Object.Instantiate(prefab, position, rotation);
+				go = Object.Instantiate(prefab, position, rotation);
 			}
 			identity = go.GetComponent<NetworkIdentity>();
 			if (identity == null)
