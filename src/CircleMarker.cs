@@ -73,7 +73,7 @@ public partial class CircleMarker : MonoBehaviour, IPointerDownHandler {
         baseMessage.pingPosition = targetTrans.position;
         baseMessage.target = t;
         baseMessage.targetSerial = serial;
-        MyNetworkManager.instance.client.Send(51, baseMessage);
+        MyNetworkManager.instance.client.Send(MsgType.Ping, baseMessage);
         GameScene.instance.HidePingMarker();
     }
 }

@@ -110,7 +110,7 @@ public class FlockChoice : MonoBehaviour
             skillTypes = this.skillTypes,
             flockPassword = flockPassword,
         };
-        MyNetworkManager.instance.client.Send(1050, message);
+        MyNetworkManager.instance.client.Send((short)GameMsgType.StartFlockMember, message);
 
         Util.UI.AttachProgress(GameObjectCache.instance.mainCanvas);
         AudioManager2.instance.OnClickedButton();
@@ -122,7 +122,7 @@ public class FlockChoice : MonoBehaviour
         {
             animalType = this.playerAnimalType,
         };
-        MyNetworkManager.instance.client.Send(1048, message);
+        MyNetworkManager.instance.client.Send((short)GameMsgType.GetFlockList, message);
 
         Util.UI.AttachProgress(GameObjectCache.instance.mainCanvas);
         refreshClickTime = Time.time;

@@ -86,7 +86,7 @@ public class FlockMake : MonoBehaviour
             flockPassword = password,
             skillTypes = this.skillTypes,
         };
-        MyNetworkManager.instance.client.Send(1049, message);
+        MyNetworkManager.instance.client.Send((short)GameMsgType.StartFlockMaster, message);
 
         Util.UI.AttachProgress(GameObjectCache.instance.mainCanvas);
         AudioManager2.instance.OnClickedButton();

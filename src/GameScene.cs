@@ -201,7 +201,7 @@ public partial class GameScene : MonoBehaviour {
         // detaches them.
         AttachProgress(GameObjectCache.instance.mainCanvas);
         GetFlockList message = new GetFlockList() { animalType = animalType };
-        MyNetworkManager.instance.client.Send(1048, message);
+        MyNetworkManager.instance.client.Send((short)GameMsgType.GetFlockList, message);
         if(PlayerPrefs.GetInt(StringConstants.GameGuide) == 0) {
             PopupMessageBox(gameObject, StringConstants.GetUserString("GuideFlockMake"),
                 delegate {

@@ -129,7 +129,7 @@ public class Meat : NetworkBehaviour
 
         ForceSendTransformMessage msg = new ForceSendTransformMessage();
         msg.animal = this.gameObject;
-        MyNetworkManager.instance.client.Send(1055, msg);
+        MyNetworkManager.instance.client.Send((short)GameMsgType.ForceSendTransformMessage, msg);
     }
     #endregion
 

@@ -89,8 +89,7 @@ public class NpcHit : NetworkBehaviour
             defender = defender
         };
 
-        // Message IDs 1051 and 1052 must match the handlers registered on the server.
-        MyNetworkManager.instance.client.Send(1051, msg);
+        MyNetworkManager.instance.client.Send((short)GameMsgType.NpcToPlayerHit, msg);
     }
 
     void Update()
@@ -113,7 +112,7 @@ public class NpcHit : NetworkBehaviour
                     npc = gameObject,
                     hash = AnimatorParamHash.attack
                 };
-                MyNetworkManager.instance.client.Send(1052, msg);
+                MyNetworkManager.instance.client.Send((short)GameMsgType.NpcTriggerEvent, msg);
                 // Stays true until the OnAttackEnd animation event or a new target clears it, so one
                 // attack cannot retrigger before its animation finishes.
                 isAttacking = true;

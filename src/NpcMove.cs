@@ -5,7 +5,7 @@ using System;
 
 public class NpcMove : NetworkBehaviour
 {
-    private const short ForceSendTransformMsgType = 1055;
+    private const short ForceSendTransformMsgType = (short)GameMsgType.ForceSendTransformMessage;
 
     public Animator animator;
     public NavMeshAgent agent;
