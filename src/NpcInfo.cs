@@ -234,9 +234,9 @@ public partial class NpcInfo : NetworkBehaviour {
     }
     /// 그림자 설정
     public void SettingShadow() {
-        int curQuality = PlayerPrefs.GetInt(StringConstants.GraphicsQuality, 0);
-        // Quality settings 0 and 1 cast shadows; every other value turns them off.
-        if(curQuality == 0 || curQuality == 1) {
+        int curQuality = PlayerPrefs.GetInt(StringConstants.GraphicsQuality, (int)GraphicsQualityType.High);
+        // High and Medium cast shadows; every other value turns them off.
+        if(curQuality == (int)GraphicsQualityType.High || curQuality == (int)GraphicsQualityType.Medium) {
             skinMeshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
         } else {
             skinMeshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;

@@ -56,13 +56,13 @@ public partial class Options : MonoBehaviour {
                 toggle.onValueChanged.AddListener(OnChangedGraphicsQuality);
             }
 
-            var toggles2 = languageToggleGroup.ActiveToggles();
-            foreach(var toggle in toggles2) {
+            var languageToggles = languageToggleGroup.ActiveToggles();
+            foreach(var toggle in languageToggles) {
                 toggle.onValueChanged.AddListener(OnChangedLanguage);
             }
 
-            var toggles3 = joystickToggleGroup.ActiveToggles();
-            foreach(var toggle in toggles3) {
+            var joystickToggles = joystickToggleGroup.ActiveToggles();
+            foreach(var toggle in joystickToggles) {
                 toggle.onValueChanged.AddListener(OnChangedJoystickMode);
             }
 
@@ -92,16 +92,14 @@ public partial class Options : MonoBehaviour {
         string toggleName = string.Empty;
 
 	
-        // The stored int is matched to the labels by the order 0 High, 1 Medium, 2 Low. The
-        // GraphicsQualityType values must keep that order.
         switch(graphicsQuality) {
-        case 0:
+        case (int)GraphicsQualityType.High:
             toggleName = StringConstants.High;
             break;
-        case 1:
+        case (int)GraphicsQualityType.Medium:
             toggleName = StringConstants.Medium;
             break;
-        case 2:
+        case (int)GraphicsQualityType.Low:
             toggleName = StringConstants.Low;
             break;
         // An unknown stored value leaves the name empty, so no toggle matches and all of them are
@@ -142,22 +140,22 @@ public partial class Options : MonoBehaviour {
 
 
         // Language
-        int language = PlayerPrefs.GetInt(StringConstants.Language, 0);
+        int language = PlayerPrefs.GetInt(StringConstants.Language, (int)Language.English);
 
-        string name = string.Empty;
+        string languageName = string.Empty;
 
         switch(language) {
         case (int)Language.English:
-            name = StringConstants.English;
+            languageName = StringConstants.English;
             break;
         case (int)Language.Korean:
-            name = StringConstants.Korean;
+            languageName = StringConstants.Korean;
             break;
         case (int)Language.Japanese:
-            name = StringConstants.Japanese;
+            languageName = StringConstants.Japanese;
             break;
         case (int)Language.Chinese:
-            name = StringConstants.Chinese;
+            languageName = StringConstants.Chinese;
             break;
         default:
             
@@ -165,11 +163,11 @@ public partial class Options : MonoBehaviour {
         }
 
 
-        var toggles2 = languageToggleGroup.ActiveToggles();
-        foreach(var toggle in toggles2) {
+        var languageToggles = languageToggleGroup.ActiveToggles();
+        foreach(var toggle in languageToggles) {
             var label = toggle.transform.Find(StringConstants.Label).GetComponent<Text>().text;
 
-            if(label == name) {
+            if(label == languageName) {
                 toggle.isOn = true;
             }
             else {
@@ -185,11 +183,10 @@ public partial class Options : MonoBehaviour {
         string joystickName = string.Empty;
 
         switch(joystickMode) {
-        // Stored 0 is Flexible and 1 is Fixed. The default is the JoystickMode.Fixed value.
-        case 0:
+        case (int)JoystickMode.Flexible:
             joystickName = StringConstants.Flexible;
             break;
-        case 1:
+        case (int)JoystickMode.Fixed:
             joystickName = StringConstants.Fixed;
             break;
         default:
@@ -198,8 +195,8 @@ public partial class Options : MonoBehaviour {
         }
 
 
-        var toggles3 = joystickToggleGroup.ActiveToggles();
-        foreach(var toggle in toggles3) {
+        var joystickToggles = joystickToggleGroup.ActiveToggles();
+        foreach(var toggle in joystickToggles) {
             var label = toggle.transform.Find(StringConstants.Label).GetComponent<Text>().text;
 
             if(label == joystickName) { 

@@ -451,8 +451,8 @@ public class PlayerInfo : NetworkBehaviour
 
 	public void SettingShadow()
 	{
-		int curQuality = PlayerPrefs.GetInt(StringConstants.GraphicsQuality, 0);
-		if (curQuality == 0 || curQuality == 1)
+		int curQuality = PlayerPrefs.GetInt(StringConstants.GraphicsQuality, (int)GraphicsQualityType.High);
+		if (curQuality == (int)GraphicsQualityType.High || curQuality == (int)GraphicsQualityType.Medium)
 		{
 			skinMeshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
 		}
