@@ -417,7 +417,7 @@ public partial class GameMode : NetworkBehaviour
 
 		for (int i = 0; i < npcFlockCount; ++i)
 		{
-			npcFlockMessage.flockInfos [i].flockPosition = npcFlocks [i].GetNpcsArgPosition ();
+			npcFlockMessage.flockInfos [i].flockPosition = npcFlocks [i].GetNpcsAvgPosition ();
 		}
 
 		if (goldenRabbitFlock == null)
@@ -427,7 +427,7 @@ public partial class GameMode : NetworkBehaviour
 		}
 		else
 		{
-			npcFlockMessage.goldenRabbitFlockPosition = goldenRabbitFlock.GetNpcsArgPosition();
+			npcFlockMessage.goldenRabbitFlockPosition = goldenRabbitFlock.GetNpcsAvgPosition();
 		}
 			
 		for (int i = 0, iMax = players.Count; i < iMax; ++i)

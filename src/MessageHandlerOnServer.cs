@@ -82,8 +82,8 @@ public class MessageHandlerOnServer
         }
 
         var gameMode = Util.Get.GameModeOnServer();
-        Transform startPositions = MyNetworkManager.instance.GetStartPosition();
-        GameObject playerObject = gameMode.CreatePlayer(conn, message.animalType, message.nickName, message.skinIndex, startPositions.position, message.skillTypes);
+        Transform startPosition = MyNetworkManager.instance.GetStartPosition();
+        GameObject playerObject = gameMode.CreatePlayer(conn, message.animalType, message.nickName, message.skinIndex, startPosition.position, message.skillTypes);
         PlayerInfo playerInfo = playerObject.GetComponent<PlayerInfo>();
 
         var newFlock = gameMode.flockList.AddFlock(message.flockName, message.flockPassword, playerInfo);
@@ -160,8 +160,8 @@ public class MessageHandlerOnServer
         Vector3 startPos = masterInfo.transform.position;
         if (masterInfo.unhitableType != UnhitableType.Hitable)
         {
-            Transform startPositions = MyNetworkManager.instance.GetStartPosition();
-            startPos = startPositions.position;
+            Transform startPosition = MyNetworkManager.instance.GetStartPosition();
+            startPos = startPosition.position;
         }
 
         NpcAnimalType npcAnimalType = NpcAnimalType.NumOfType;

@@ -126,15 +126,15 @@ public partial class Minimap : MonoBehaviour, IPointerDownHandler {
 
     // 월드에서 맹의 화살표가 움직일 때 호출해준다.
     public void OnMemberPositionChanged(int playerSerial, Vector3 position) {
-        Transform origin = null;
+        Transform arrow = null;
         // Position updates for players without an arrow are dropped.
-        if(!arrows.TryGetValue(playerSerial, out origin)) {
+        if(!arrows.TryGetValue(playerSerial, out arrow)) {
             return;
         }
 
         Vector3 pos = WorldPositionToMapPosition(position);
 
-        Vector3 diff = pos - origin.localPosition;
+        Vector3 diff = pos - arrow.localPosition;
         // Moves shorter than about 0.22 map units (squared length 0.05) change neither position
         // nor heading. This stops the arrow jittering when a player stands still.
         if(diff.sqrMagnitude < 0.05f) {
@@ -151,7 +151,7 @@ public partial class Minimap : MonoBehaviour, IPointerDownHandler {
         traceDegrees[playerSerial] = degree;
 
         // 옮긴다.
-        origin.localPosition = pos;
+        arrow.localPosition = pos;
     }
 
 
@@ -218,9 +218,8 @@ public partial class Minimap : MonoBehaviour, IPointerDownHandler {
         pingMessage.target = null;
         pingMessage.targetSerial = 0;
 
-        // This sends on message id 51, which the server must handle as a ping. The sender and
-        // position are set here; target stays empty for a move ping.
-        MyNetworkManager.instance.client.Send(51, pingMessage);
+        // The sender and position are set here; target stays empty for a move ping.
+        MyNetworkManager.instance.client.Send(MsgType.Ping, pingMessage);
 
         GameScene.instance.HidePingMarker();
     }

@@ -75,10 +75,10 @@ public class NpcFlock : NetworkBehaviour
 		}
 
 		long ticks = System.DateTime.Now.Ticks;
-		// A golden herd is not brought back; it lives goldenRabbitLiftTime.
+		// A golden herd is not brought back; it lives goldenRabbitLifeTime.
 		if (isGoldenRabbit)
 		{
-			if (ticks - createdTicks > Constants.goldenRabbitLiftTime)
+			if (ticks - createdTicks > Constants.goldenRabbitLifeTime)
 			{
 				DestroyFlock();
 				return;
@@ -311,7 +311,7 @@ public class NpcFlock : NetworkBehaviour
 		NetworkServer.Destroy(gameObject);
 	}
 
-	public Vector3 GetNpcsArgPosition()
+	public Vector3 GetNpcsAvgPosition()
 	{
 		Vector3 sum = Vector3.zero;
 		int count = 0;

@@ -205,11 +205,11 @@ public partial class PingArrow : MonoBehaviour
 	{
 		bool find = false;
 
-		List<GameObject> objectList = GameObjectCache.instance.GetObjectList(ObjectListType.Player);
-		int playerListCount = objectList.Count;
+		List<GameObject> playerList = GameObjectCache.instance.GetObjectList(ObjectListType.Player);
+		int playerListCount = playerList.Count;
 		for(int i = 0; i < playerListCount; i++)
 		{
-			GameObject itemObject = objectList[i];
+			GameObject itemObject = playerList[i];
 			PlayerInfo info = itemObject.GetComponent<PlayerInfo>();
 			if(info.serial == pingInfo.targetSerial)
 			{
@@ -221,11 +221,11 @@ public partial class PingArrow : MonoBehaviour
 
 		if(find == false)
 		{
-			List<GameObject> objectList2 = GameObjectCache.instance.GetObjectList(ObjectListType.Npc);
-			int npcListCount = objectList2.Count;
+			List<GameObject> npcList = GameObjectCache.instance.GetObjectList(ObjectListType.Npc);
+			int npcListCount = npcList.Count;
 			for(int i = 0; i < npcListCount; i++)
 			{
-				GameObject itemObject = objectList2[i];
+				GameObject itemObject = npcList[i];
 				NpcInfo info = itemObject.GetComponent<NpcInfo>();
 				if(info.serial == pingInfo.targetSerial)
 				{
@@ -238,11 +238,11 @@ public partial class PingArrow : MonoBehaviour
 
 		if(find == false)
 		{
-			List<GameObject> objectList3 = GameObjectCache.instance.GetObjectList(ObjectListType.Meat);
-			int meatCount = objectList3.Count;
+			List<GameObject> meatList = GameObjectCache.instance.GetObjectList(ObjectListType.Meat);
+			int meatCount = meatList.Count;
 			for(int i = 0; i < meatCount; i++)
 			{
-				GameObject itemObject = objectList3[i];
+				GameObject itemObject = meatList[i];
 				Meat meat = itemObject.GetComponent<Meat>();
 				if(meat.serial == pingInfo.targetSerial)
 				{
@@ -283,11 +283,11 @@ public partial class PingArrow : MonoBehaviour
 			}
 			if(findHudUiTrans != null)
 			{
-				Transform pingPositionTrans = findHudUiTrans.transform.Find(StringConstants.PingPosition);
+				Transform pingPositionTrans = findHudUiTrans.Find(StringConstants.PingPosition);
 
 				if(pingPositionTrans != null)
 				{
-					pingTargetPingTrans = pingPositionTrans.transform;
+					pingTargetPingTrans = pingPositionTrans;
 				}
 			}
 		}

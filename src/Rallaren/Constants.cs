@@ -100,7 +100,7 @@ namespace Rallaren
         public static long goldenRabbitGenTerm = 6000000000;
         public static Vector2Int goldenRabbitLevelRange = new Vector2Int(100, 100);
         public static Vector2Int goldenRabbitCountRange = new Vector2Int(1, 3);
-        public static long goldenRabbitLiftTime = 1800000000;
+        public static long goldenRabbitLifeTime = 1800000000;
         public static int goldenRabbitSkinIndex = 6;
 
         // Skill.
