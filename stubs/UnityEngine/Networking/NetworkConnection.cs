@@ -65,7 +65,6 @@ namespace UnityEngine.Networking
 					int length = BitConverter.ToInt32(header, 0);
 					var data = new byte[length];
 					stream.ReadExactly(data, 0, length);
-					NetworkTransport.CountIncoming(length + 4);
 					short msgType = BitConverter.ToInt16(data, 0);
 					if (msgType == PingRequest)
 					{

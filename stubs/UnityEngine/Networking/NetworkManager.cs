@@ -172,8 +172,8 @@ namespace UnityEngine.Networking
 			}
 			Transform start = GetStartPosition();
 			GameObject player = start != null
-				? (GameObject)Instantiate(playerPrefab, start.position, start.rotation)
-				: (GameObject)Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
+				? Instantiate(playerPrefab, start.position, start.rotation)
+				: Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
 			NetworkServer.AddPlayerForConnection(conn, player, playerControllerId);
 		}
 

@@ -18,7 +18,7 @@ namespace UnityEngine.Networking
 		internal static readonly ConcurrentQueue<NetworkConnection.Incoming> incoming = new ConcurrentQueue<NetworkConnection.Incoming>();
 		static TcpListener s_Listener;
 		static uint s_NextNetId = 1;
-		static int s_MsgsIn, s_BytesIn, s_MsgsOut, s_BytesOut;
+		static int s_MsgsIn, s_BytesIn, s_MsgsOut;
 
 		NetworkServer()
 		{
@@ -145,8 +145,7 @@ namespace UnityEngine.Networking
 		static bool SendTo(NetworkConnection conn, short msgType, MessageBase msg, int channelId)
 		{
 			s_MsgsOut++;
-			bool sent = conn.SendByChannel(msgType, msg, channelId);
-			return sent;
+			return conn.SendByChannel(msgType, msg, channelId);
 		}
 
 		public static bool SendToClient(int connectionId, short msgType, MessageBase msg)
@@ -162,7 +161,6 @@ namespace UnityEngine.Networking
 			foreach (NetworkConnection conn in ReadyConnections())
 			{
 				s_MsgsOut++;
-				s_BytesOut += writer.Length;
 				conn.SendWriter(writer, 0);
 			}
 		}

@@ -9,8 +9,6 @@ namespace UnityEngine.Networking
 		internal static int outgoingMessages;
 		internal static int outgoingUserBytes;
 		internal static int outgoingSystemBytes;
-		internal static int incomingMessages;
-		internal static int incomingBytes;
 
 		NetworkTransport()
 		{
@@ -21,12 +19,6 @@ namespace UnityEngine.Networking
 			Interlocked.Increment(ref outgoingMessages);
 			Interlocked.Add(ref outgoingUserBytes, frameBytes - 4);
 			Interlocked.Add(ref outgoingSystemBytes, 4);
-		}
-
-		internal static void CountIncoming(int frameBytes)
-		{
-			Interlocked.Increment(ref incomingMessages);
-			Interlocked.Add(ref incomingBytes, frameBytes);
 		}
 
 		public static int GetNetworkTimestamp()
