@@ -549,13 +549,13 @@ public partial class GameScene : MonoBehaviour {
     }
 
     public void SettingTerrainPropsShadows(bool isSceneStart) {
-        // Quality 0 turns terrain-prop shadows on; any other value turns them off. At scene start
-        // with quality 0, nothing is changed.
-        int quality = PlayerPrefs.GetInt(StringConstants.GraphicsQuality, 0);
-        if(isSceneStart && quality == 0) {
+        // High turns terrain-prop shadows on; any other value turns them off. At scene start
+        // with High, nothing is changed.
+        int quality = PlayerPrefs.GetInt(StringConstants.GraphicsQuality, (int)GraphicsQualityType.High);
+        if(isSceneStart && quality == (int)GraphicsQualityType.High) {
             return;
         }
-        if(quality == 0) {
+        if(quality == (int)GraphicsQualityType.High) {
             SetShadow(terrainProps.transform, UnityEngine.Rendering.ShadowCastingMode.On);
         }
         else {

@@ -334,14 +334,14 @@ public class PlayerInput : NetworkBehaviour
             return;
         }
 
-        int qualityType = PlayerPrefs.GetInt(StringConstants.GraphicsQuality, 0);
+        int qualityType = PlayerPrefs.GetInt(StringConstants.GraphicsQuality, (int)GraphicsQualityType.High);
 
         for (int cnt = stepTriggers.Length, i = 0; i < cnt; i++)
         {
             StepTrigger trigger = stepTriggers[i];
 
             // 성능 안좋은 기기에서는 비활성화
-            if (enable && qualityType == 0 && playerInfo.stamina > 0)
+            if (enable && qualityType == (int)GraphicsQualityType.High && playerInfo.stamina > 0)
             {
                 trigger.EnableTrigger();
             }

@@ -59,7 +59,7 @@ namespace Rallaren
     public class AnimalKillInfo
     {
         public int[] players = new int[3];
-        public int[] npcs = new int[5];
+        public int[] npcs = new int[(int)NpcAnimalType.MaxValue];
     }
 
     // RALLAREN checksheet (FEtc)
@@ -271,10 +271,8 @@ namespace Rallaren
             // 초급, 중급, 상급 스태미나 비율 (곱하기  array[1])
             int[] staminaScale = { 90, 100, 110 };
 
-            // There are three player animal types; a type's index here must match its index in
-            // attackPerPlayerAnimalType.
             statusPerPlayerAnimalType = new Status[3];
-            statusPerPlayerAnimalType[0] = new Status()
+            statusPerPlayerAnimalType[(int)PlayerAnimalType.Tiger] = new Status()
             {
                 hp = hpScale[eLevelIndex_Normal],
                 attackPower = attackPowerScale[eLevelIndex_Normal],
@@ -284,7 +282,7 @@ namespace Rallaren
                 npcAgentRunSpeed = 0f,
                 bodyScaleFactor = PlayerBodyScaleFactor
             };
-            statusPerPlayerAnimalType[1] = new Status()
+            statusPerPlayerAnimalType[(int)PlayerAnimalType.Wolf] = new Status()
             {
                 hp = hpScale[eLevelIndex_Normal],
                 attackPower = attackPowerScale[eLevelIndex_Easy],
@@ -294,7 +292,7 @@ namespace Rallaren
                 npcAgentRunSpeed = 0f,
                 bodyScaleFactor = PlayerBodyScaleFactor
             };
-            statusPerPlayerAnimalType[2] = new Status()
+            statusPerPlayerAnimalType[(int)PlayerAnimalType.Bear] = new Status()
             {
                 hp = hpScale[eLevelIndex_Hard],
                 attackPower = attackPowerScale[eLevelIndex_Hard],
@@ -306,23 +304,23 @@ namespace Rallaren
             };
 
             attackPerPlayerAnimalType = new Attack[3];
-            attackPerPlayerAnimalType[0] = new Attack()
+            attackPerPlayerAnimalType[(int)PlayerAnimalType.Tiger] = new Attack()
             {
                 numOfComboAttack = 2,
                 enableRunAttack = true,
                 comboAttackDamageRates = new float[2] { 0.8f, 1f },
                 runAttackDamageRate = 0.6f
             };
-            attackPerPlayerAnimalType[1] = new Attack()
+            attackPerPlayerAnimalType[(int)PlayerAnimalType.Wolf] = new Attack()
             {
                 numOfComboAttack = 2,
                 enableRunAttack = true,
                 comboAttackDamageRates = new float[2] { 0.8f, 1f },
                 runAttackDamageRate = 0.6f
             };
-            // The third animal has three combos and no run attack, so comboAttackDamageRates must
+            // The bear has three combos and no run attack, so comboAttackDamageRates must
             // have numOfComboAttack entries.
-            attackPerPlayerAnimalType[2] = new Attack()
+            attackPerPlayerAnimalType[(int)PlayerAnimalType.Bear] = new Attack()
             {
                 numOfComboAttack = 3,
                 enableRunAttack = false,
@@ -345,9 +343,7 @@ namespace Rallaren
             // bodyScale = 0.04 (모든 동물에 대해서 동일하게 올려주도록 함.)
             const float NpcBodyScaleFactor = 0.04f;
 
-            // The size 5 assumes NpcAnimalType holds exactly these five values, indexed by their
-            // enum values.
-            statusPerNpcAnimalType = new Status[5];
+            statusPerNpcAnimalType = new Status[(int)NpcAnimalType.MaxValue];
             statusPerNpcAnimalType[(int)NpcAnimalType.Rabbit] = new Status()
             {
                 hp = npcAnimalHp[eLevelIndex_Easy],
