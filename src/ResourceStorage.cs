@@ -288,16 +288,16 @@ public partial class ResourceStorage : MonoBehaviour {
 
 		Transform            effectTransform       = effect.transform;
 		GameObject           effectObject          = LeanPool.Spawn(effect);
-		Transform            transform             = effectObject.transform;
+		Transform            spawnedTransform      = effectObject.transform;
 		// With worldPositionStays false, the local values set below are applied relative to target
 		// instead of being converted from world space.
-		transform.SetParent(target.transform, false);
+		spawnedTransform.SetParent(target.transform, false);
 		// The prefab's world height is reused as a local height above the target, while x and z
 		// stay centred on it. For example, a prefab placed at y = 2 sits 2 units above the
 		// target's origin.
-		transform.localPosition                    = new Vector3(0f, effectTransform.position.y, 0f);
-		transform.localRotation                    = effectTransform.rotation;
-		transform.localScale                       = effectTransform.localScale;
+		spawnedTransform.localPosition             = new Vector3(0f, effectTransform.position.y, 0f);
+		spawnedTransform.localRotation             = effectTransform.rotation;
+		spawnedTransform.localScale                = effectTransform.localScale;
 		return effectObject;
 	}
 
@@ -306,16 +306,16 @@ public partial class ResourceStorage : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Quality comes from PlayerPrefs: 0 shows every type, 1 shows Attack, PlayerInOut and
-	/// ExpLevelUp, and any other value shows Attack only. A missing key reads as 0, so a fresh
+	/// Quality comes from PlayerPrefs: High shows every type, Medium shows Attack, PlayerInOut and
+	/// ExpLevelUp, and any other value shows Attack only. A missing key reads as High, so a fresh
 	/// install shows everything.
 	/// </summary>
 	private                                   bool                              IsPlayableEffect(EffectType effectType) { //해당 타입이 출력가능한 타입인가?
 		// Server and bot builds never spawn effects, regardless of quality.
 		if(StartGameServer.isServer || StartGameBot.isBot) return false; //서버, 봇은 이펙트 출력 없음
-		int                  graphics              = PlayerPrefs.GetInt(StringConstants.GraphicsQuality, 0);
-		if(graphics == 0) return true; //높음은 무조건 출력
-		if(graphics == 1) return effectType == EffectType.Attack || effectType == EffectType.PlayerInOut || effectType == EffectType.ExpLevelUp; //중간
+		int                  graphics              = PlayerPrefs.GetInt(StringConstants.GraphicsQuality, (int)GraphicsQualityType.High);
+		if(graphics == (int)GraphicsQualityType.High) return true; //높음은 무조건 출력
+		if(graphics == (int)GraphicsQualityType.Medium) return effectType == EffectType.Attack || effectType == EffectType.PlayerInOut || effectType == EffectType.ExpLevelUp; //중간
 		return effectType == EffectType.Attack; //낮음은 공격만
 	}
 

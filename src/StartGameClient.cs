@@ -28,7 +28,7 @@ public class StartGameClient : MonoBehaviour
     private WaitForEndOfFrame waitFrame = new WaitForEndOfFrame();
 
     private readonly string contentType = "Content-Type";
-    private readonly string applicatoinJson = "application/json";
+    private readonly string applicationJson = "application/json";
     private readonly string error = "Error";
     private readonly string typeString = "Type";
     private readonly string unknown = "Unknown";
@@ -74,7 +74,7 @@ public class StartGameClient : MonoBehaviour
     public WWW SendHttpPost(string url, JObject paramJson)
     {
         Dictionary<string, string> header = new Dictionary<string, string>();
-        header.Add(contentType, applicatoinJson);
+        header.Add(contentType, applicationJson);
 
         byte[] postParamBytes = System.Text.Encoding.UTF8.GetBytes(paramJson.ToString());
 
@@ -146,7 +146,7 @@ public class StartGameClient : MonoBehaviour
                 }
             }
 
-            Util.ClientConfig.instance.Paser(resultJson["Config"].ToObject<JObject>());
+            Util.ClientConfig.instance.Parse(resultJson["Config"].ToObject<JObject>());
 
             if(Util.ClientConfig.instance.isEnterableServer == false)
             {

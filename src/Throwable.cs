@@ -170,7 +170,7 @@ public partial class Throwable : NetworkBehaviour
 
         if (circle != null)
         {
-            circle.gameObject.SetActive(isCircleOn);
+            circle.SetActive(isCircleOn);
         }
 
         if (isCircleOn)
@@ -186,11 +186,11 @@ public partial class Throwable : NetworkBehaviour
 
     public void SettingShadow()
     {
-        // Quality 0, which is also the default when unset, casts shadows. Any other value turns
+        // High, which is also the default when unset, casts shadows. Any other value turns
         // them off.
-        int shadowSettingValue = PlayerPrefs.GetInt(StringConstants.GraphicsQuality, 0);
+        int graphicsQuality = PlayerPrefs.GetInt(StringConstants.GraphicsQuality, (int)GraphicsQualityType.High);
 
-        if (shadowSettingValue == 0)
+        if (graphicsQuality == (int)GraphicsQualityType.High)
         {
             meshRenderer.shadowCastingMode = ShadowCastingMode.On;
         }

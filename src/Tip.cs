@@ -3,13 +3,13 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // 50글자 정도가 최대인 듯.
+/// <summary>
+/// Tip panel that cycles through the tips for the current screen every tipChangeTerm seconds
+/// and saves the player's on/off choice.
+/// </summary>
 public partial class Tip : MonoBehaviour
 {
     #region Fields
-    /// <summary>
-    /// Tip panel that cycles through the tips for the current screen every tipChangeTerm seconds
-    /// and saves the player's on/off choice.
-    /// </summary>
     public Text text;
     public Transform textTrans;
     public Text countText;
@@ -301,9 +301,9 @@ public partial class Tip : MonoBehaviour
         size.y = orgHeight * (isActive ? 2 : 1);
         rectTrans.sizeDelta = size;
 
-        Vector2 size2 = text.rectTransform.sizeDelta;
-        size2.y = orgTextHeight * (isActive ? 2 : 1);
-        text.rectTransform.sizeDelta = size2;
+        Vector2 textSize = text.rectTransform.sizeDelta;
+        textSize.y = orgTextHeight * (isActive ? 2 : 1);
+        text.rectTransform.sizeDelta = textSize;
     }
     #endregion
 }

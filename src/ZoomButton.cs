@@ -11,14 +11,14 @@ public class ZoomButton : MonoBehaviour, IPointerDownHandler
     public Image zoomIcon;
     public Image unzoomIcon;
 
-    private bool isZomming;
+    private bool isZooming;
     #endregion
 
     #region UI Events
     public void OnPointerDown(PointerEventData eventData)
     {
-        isZomming = !isZomming;
-        if (isZomming)
+        isZooming = !isZooming;
+        if (isZooming)
         {
             zoomIcon.enabled = false;
             unzoomIcon.enabled = true;
@@ -39,7 +39,7 @@ public class ZoomButton : MonoBehaviour, IPointerDownHandler
     /// </summary>
     public void OnHidePingMarker()
     {
-        isZomming = false;
+        isZooming = false;
         zoomIcon.enabled = true;
         unzoomIcon.enabled = false;
     }

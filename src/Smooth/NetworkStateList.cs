@@ -83,9 +83,7 @@ namespace Smooth
     {
       states = null;
       
-      int id = (int)reader.ReadPackedUInt32();
-            
-      int count = (int)id;
+      int count = (int)reader.ReadPackedUInt32();
       if(count <= 0)
         return;
 

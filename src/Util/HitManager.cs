@@ -35,33 +35,33 @@ public partial class HitManager
 	public void		DetectHit					(CharacterController source, CharacterController target)
 	{
 		int				sourceSerial		= 0;
-		PlayerInfo		p					= source.GetComponent<PlayerInfo>();
-		if (p != null)
+		PlayerInfo		sourcePlayer		= source.GetComponent<PlayerInfo>();
+		if (sourcePlayer != null)
 		{
-			sourceSerial = p.serial;
+			sourceSerial = sourcePlayer.serial;
 		}
 		else
 		{
-			NpcInfo		n 					= source.GetComponent<NpcInfo>();
-			if (n != null)
+			NpcInfo		sourceNpc			= source.GetComponent<NpcInfo>();
+			if (sourceNpc != null)
 			{
-				sourceSerial = n.serial;
+				sourceSerial = sourceNpc.serial;
 			}
 		}
 
 
 		int				targetSerial		= 0;
-		NpcInfo			n1					= target.GetComponent<NpcInfo>();
-		if (n1 != null)
+		NpcInfo			targetNpc			= target.GetComponent<NpcInfo>();
+		if (targetNpc != null)
 		{
-			targetSerial = n1.serial;
+			targetSerial = targetNpc.serial;
 		}
 		else
 		{
-			PlayerInfo	p1					= target.GetComponent<PlayerInfo>();
-			if (p1 != null)
+			PlayerInfo	targetPlayer		= target.GetComponent<PlayerInfo>();
+			if (targetPlayer != null)
 			{
-				targetSerial = p1.serial;
+				targetSerial = targetPlayer.serial;
 			}
 		}
 
@@ -88,15 +88,15 @@ public partial class HitManager
 
 		// Hits are keyed by the unordered pair, so the object with the lower serial is always
 		// Item1. A hit from A on B and one from B on A give the same key.
-		int					find		= hitList.FindIndex(delegate(Tuple<GameObject, GameObject, DateTime> x)
+		int					foundIndex	= hitList.FindIndex(delegate(Tuple<GameObject, GameObject, DateTime> x)
 													{
 														return ( x.Item1.Equals(tuple.Item1) )  &&  ( x.Item2.Equals(tuple.Item2) );
 													} );
 		// A repeat of a pair already on the list removes the entry and returns without calling
 		// OnHit. The pair is counted once, and a third contact counts again.
-		if (find >= 0)
+		if (foundIndex >= 0)
 		{
-			hitList.RemoveAt(find);
+			hitList.RemoveAt(foundIndex);
 			return;
 		}
 

@@ -22,7 +22,7 @@ namespace Util
         float startScale;
         float endScale;
         bool isDone;
-        bool isReseve;
+        bool isReversed;
         bool isDestroyWhenReversed;
         bool isDespawn;
 
@@ -52,7 +52,7 @@ namespace Util
             }
 
             isDone = false;
-            isReseve = false;
+            isReversed = false;
 
             // Scale follows sin(angle), so it rises fast then eases in at endScale. Asin needs
             // values in [-1, 1], which is why endScale above 1 is rejected.
@@ -66,7 +66,7 @@ namespace Util
         public void Reverse(bool destroyWhenDone = true, bool isDespawn_ = true)
         {
             // A second Reverse is ignored, so the first call's destroy or despawn choice holds.
-            if (isReseve)
+            if (isReversed)
                 return;
 
             // Reversing before the pop-up has finished removes it at once instead of shrinking it.
@@ -86,7 +86,7 @@ namespace Util
 
             isDone = false;
 
-            isReseve = true;
+            isReversed = true;
 
             isDestroyWhenReversed = destroyWhenDone;
             isDespawn = isDespawn_;
@@ -100,14 +100,14 @@ namespace Util
             float sinScale = 0f;
             // Each frame adds maxRad * 6.6666 * deltaTime radians, so a full sweep from 0 to
             // maxRad takes about 1/6.6666 = 0.15 s regardless of endScale.
-            float _added = maxRad * animatedTime * Time.deltaTime;
-            if (!isReseve)
+            float radStep = maxRad * animatedTime * Time.deltaTime;
+            if (!isReversed)
             {
-                nowRad += _added;
+                nowRad += radStep;
             }
             else
             {
-                nowRad -= _added;
+                nowRad -= radStep;
             }
 
             if(nowRad > maxRad)
@@ -183,14 +183,14 @@ namespace Util
         /// Only keys present in the JSON overwrite fields. Missing keys keep the defaults above.
         /// The queue size is read from "queueSize", not from the field name.
         /// </summary>
-        public void Paser(Newtonsoft.Json.Linq.JObject config)
+        public void Parse(Newtonsoft.Json.Linq.JObject config)
         {
-	        Newtonsoft.Json.Linq.JToken temp1 = null;
-            if (config.TryGetValue("channelTypes", out temp1))
+	        Newtonsoft.Json.Linq.JToken channelTypesToken = null;
+            if (config.TryGetValue("channelTypes", out channelTypesToken))
             {
                 // Each entry is a QosType value as an int. The array order becomes the channel
                 // index order in NetworkConnectionConfig.
-                Newtonsoft.Json.Linq.JArray channelTypesJArray  = temp1.ToObject<Newtonsoft.Json.Linq.JArray>();
+                Newtonsoft.Json.Linq.JArray channelTypesJArray  = channelTypesToken.ToObject<Newtonsoft.Json.Linq.JArray>();
                 int length                                      = channelTypesJArray.Count;
                 channelTypes                                    = new int[length];
                 for (int i = 0; i < length; ++i)
@@ -198,52 +198,52 @@ namespace Util
                     channelTypes[i] = channelTypesJArray[i].ToObject<int>();
                 }
             }
-	        Newtonsoft.Json.Linq.JToken temp2 = null;
-            if (config.TryGetValue("networkDropThreshold", out temp2))
+	        Newtonsoft.Json.Linq.JToken networkDropThresholdToken = null;
+            if (config.TryGetValue("networkDropThreshold", out networkDropThresholdToken))
             {
-                networkDropThreshold = temp2.ToObject<int>();
+                networkDropThreshold = networkDropThresholdToken.ToObject<int>();
             }
-	        Newtonsoft.Json.Linq.JToken temp3 = null;
-            if (config.TryGetValue("overflowDropThreshold", out temp3))
+	        Newtonsoft.Json.Linq.JToken overflowDropThresholdToken = null;
+            if (config.TryGetValue("overflowDropThreshold", out overflowDropThresholdToken))
             {
-                overflowDropThreshold = temp3.ToObject<int>();
+                overflowDropThreshold = overflowDropThresholdToken.ToObject<int>();
             }
-	        Newtonsoft.Json.Linq.JToken temp4 = null;
-            if (config.TryGetValue("minUpdateTimeout", out temp4))
+	        Newtonsoft.Json.Linq.JToken minUpdateTimeoutToken = null;
+            if (config.TryGetValue("minUpdateTimeout", out minUpdateTimeoutToken))
             {
-                minUpdateTimeout = temp4.ToObject<int>();
+                minUpdateTimeout = minUpdateTimeoutToken.ToObject<int>();
             }
-	        Newtonsoft.Json.Linq.JToken temp5 = null;
-            if (config.TryGetValue("packetSize", out temp5))
+	        Newtonsoft.Json.Linq.JToken packetSizeToken = null;
+            if (config.TryGetValue("packetSize", out packetSizeToken))
             {
-                packetSize = temp5.ToObject<int>();
+                packetSize = packetSizeToken.ToObject<int>();
             }
-	        Newtonsoft.Json.Linq.JToken temp6 = null;
-            if (config.TryGetValue("fragmentSize", out temp6))
+	        Newtonsoft.Json.Linq.JToken fragmentSizeToken = null;
+            if (config.TryGetValue("fragmentSize", out fragmentSizeToken))
             {
-                fragmentSize = temp6.ToObject<int>();
+                fragmentSize = fragmentSizeToken.ToObject<int>();
             }
-	        Newtonsoft.Json.Linq.JToken temp7 = null;
-            if (config.TryGetValue("queueSize", out temp7))
+	        Newtonsoft.Json.Linq.JToken queueSizeToken = null;
+            if (config.TryGetValue("queueSize", out queueSizeToken))
             {
-                maxSentMessageQueueSize = temp7.ToObject<int>();
+                maxSentMessageQueueSize = queueSizeToken.ToObject<int>();
             }
-	        Newtonsoft.Json.Linq.JToken temp8 = null;
-            if (config.TryGetValue("isEnterableServer", out temp8))
+	        Newtonsoft.Json.Linq.JToken isEnterableServerToken = null;
+            if (config.TryGetValue("isEnterableServer", out isEnterableServerToken))
             {
-                isEnterableServer = temp8.ToObject<bool>();
+                isEnterableServer = isEnterableServerToken.ToObject<bool>();
             }
-	        Newtonsoft.Json.Linq.JToken temp9 = null;
-            if (config.TryGetValue("noticeMessage", out temp9))
+	        Newtonsoft.Json.Linq.JToken noticeMessageToken = null;
+            if (config.TryGetValue("noticeMessage", out noticeMessageToken))
             {
                 // ToString on a JToken string yields its text. Non-string tokens come back as JSON
                 // text.
-                noticeMessage = temp9.ToString();
+                noticeMessage = noticeMessageToken.ToString();
             }
-	        Newtonsoft.Json.Linq.JToken temp10 = null;
-            if (config.TryGetValue("allowedMaxLatency", out temp10))
+	        Newtonsoft.Json.Linq.JToken allowedMaxLatencyToken = null;
+            if (config.TryGetValue("allowedMaxLatency", out allowedMaxLatencyToken))
             {
-                allowedMaxLatency = temp10.ToObject<int>();
+                allowedMaxLatency = allowedMaxLatencyToken.ToObject<int>();
             }
         }
     }
@@ -527,7 +527,7 @@ namespace Util
         {
             // The angle in degrees is doubled and offset by 360, so results fall in [0, 720], not
             // in a normal 0 to 360 range.
-            return Mathf.Atan2(to.y - from.y, to.x - from.x) * 180 / 3.1415927f * 2.0f + 360.0f;
+            return Mathf.Atan2(to.y - from.y, to.x - from.x) * 180 / Mathf.PI * 2.0f + 360.0f;
         }
 
         public static Vector3 StringToVector3(string sVector)
@@ -717,9 +717,7 @@ namespace Util
 
         public static bool IsValidConn(NetworkConnection conn)
         {
-            // The connection counts as valid only when it is connected and also ready.
-            bool isReadyVal = true;
-            return conn != null && conn.isConnected && (conn.isReady == isReadyVal);
+            return conn != null && conn.isConnected && conn.isReady;
         }
 
         public static bool IsAttackNpc(NpcAnimalType type)
@@ -742,20 +740,20 @@ namespace Util
                 UnicastIPAddressInformationCollection       unicastIPAddresses = adapterProperties.UnicastAddresses;
                 foreach (IPAddressInformation unicastIP in unicastIPAddresses)
                 {
-                    IPAddress           unicastIPAddrDesc       = unicastIP.Address;
-                    if (IPAddress.IsLoopback(unicastIPAddrDesc))
+                    IPAddress           address                 = unicastIP.Address;
+                    if (IPAddress.IsLoopback(address))
                     {
                         continue;
                     }
 
-                    if (unicastIPAddrDesc.AddressFamily != AddressFamily.InterNetworkV6)
+                    if (address.AddressFamily != AddressFamily.InterNetworkV6)
                     {
                         continue;
                     }
 
                     // A routable IPv6 address is needed. Loopback and link-local addresses alone
                     // do not count.
-                    if (unicastIPAddrDesc.IsIPv6LinkLocal)
+                    if (address.IsIPv6LinkLocal)
                     {
                         continue;
                     }

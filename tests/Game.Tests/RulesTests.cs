@@ -61,7 +61,7 @@ public class RulesTests
 	{
 		var config = new Util.ClientConfig();
 		int drop = config.networkDropThreshold;
-		config.Paser(JObject.Parse("{\"queueSize\": 77, \"isEnterableServer\": false, \"noticeMessage\": \"closed\", \"channelTypes\": [1, 2]}"));
+		config.Parse(JObject.Parse("{\"queueSize\": 77, \"isEnterableServer\": false, \"noticeMessage\": \"closed\", \"channelTypes\": [1, 2]}"));
 		Assert.Equal(77, config.maxSentMessageQueueSize);
 		Assert.False(config.isEnterableServer);
 		Assert.Equal("closed", config.noticeMessage);
