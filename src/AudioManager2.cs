@@ -26,8 +26,8 @@ public class AudioManager2 : MonoBehaviour
 		}
 
 		// A missing preference counts as on (1).
-		int soundBgmOn = PlayerPrefs.GetInt(StringConstants.BGM, 1);
-		if (0 == soundBgmOn)
+		int soundBgmOn = PlayerPrefs.GetInt(StringConstants.BGM, (int)BooleanType.True);
+		if ((int)BooleanType.False == soundBgmOn)
 		{			
 			return;
 		}
@@ -36,7 +36,7 @@ public class AudioManager2 : MonoBehaviour
 			return;
 	
 		// The volume is applied before playing so a changed setting takes effect.
-		OnChangedOptionSoundVolum ();
+		OnChangedOptionSoundVolume ();
 		bgmSource.clip = clip;
 		bgmSource.loop = true;
 		bgmSource.Play ();
@@ -54,8 +54,8 @@ public class AudioManager2 : MonoBehaviour
 			return;
 		}
 
-		int soundEffectOn = PlayerPrefs.GetInt(StringConstants.SoundEffect, 1);
-		if (0 == soundEffectOn)
+		int soundEffectOn = PlayerPrefs.GetInt(StringConstants.SoundEffect, (int)BooleanType.True);
+		if ((int)BooleanType.False == soundEffectOn)
 		{			
 			return;
 		}
@@ -93,8 +93,8 @@ public class AudioManager2 : MonoBehaviour
 	/// </summary>
 	public void OnChangedOptionBgm()
 	{			
-		int soundBgmOn = PlayerPrefs.GetInt(StringConstants.BGM, 1);
-		if (1 == soundBgmOn && false == bgmSource.isPlaying)
+		int soundBgmOn = PlayerPrefs.GetInt(StringConstants.BGM, (int)BooleanType.True);
+		if ((int)BooleanType.True == soundBgmOn && false == bgmSource.isPlaying)
 		{
 			if(null == GameScene.instance)
 			{
@@ -105,13 +105,13 @@ public class AudioManager2 : MonoBehaviour
 				PlayBgm (ResourceStorage.BgmType.Game);
 			}
 		}
-		else if(0 == soundBgmOn && bgmSource.isPlaying)			
+		else if((int)BooleanType.False == soundBgmOn && bgmSource.isPlaying)			
 		{
 			StopBgm ();
 		}		
 	}
 
-	public void OnChangedOptionSoundVolum()
+	public void OnChangedOptionSoundVolume()
 	{
 		float volume = PlayerPrefs.GetFloat (StringConstants.SoundVolume, 1.0f);
 		// Music plays at a fifth of the saved volume, so 1.0 becomes 0.2.

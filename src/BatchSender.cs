@@ -21,7 +21,7 @@ public class BatchSender
   /// <summary>
   /// Keyed by connectionId; each list holds the messages queued since the last send.
   /// </summary>
-  Dictionary<int, List<Smooth.NetworkState> > smmothStates = new Dictionary<int, List<Smooth.NetworkState> >();
+  Dictionary<int, List<Smooth.NetworkState> > smoothStates = new Dictionary<int, List<Smooth.NetworkState> >();
   Dictionary<int, List<AnimationMessage> > animationMessages = new Dictionary<int, List<AnimationMessage> >();
   Dictionary<int, List<AnimationParametersMessage> > animationParamMessages = new Dictionary<int, List<AnimationParametersMessage> >();
   Dictionary<int, List<AnimationTriggerMessage> > animationTriggerMessages = new Dictionary<int, List<AnimationTriggerMessage> >();
@@ -35,11 +35,11 @@ public class BatchSender
       return;
 
     List<Smooth.NetworkState> list = null;
-    if(false == smmothStates.TryGetValue(connId, out list))
+    if(false == smoothStates.TryGetValue(connId, out list))
     {
       list = new List<Smooth.NetworkState>();
       list.Add(state);
-      smmothStates[connId] = list;
+      smoothStates[connId] = list;
     }
     else
     {
@@ -119,10 +119,10 @@ public class BatchSender
     var connections = NetworkServer.connections;
     int count = connections.Count;
         
-    List<Smooth.NetworkState> smoothStates = null;
+    List<Smooth.NetworkState> smoothStateList = null;
     // One message object is reused for every connection, and its states array is replaced before
     // each send.
-    Smooth.NetworkStateList sendSmmothStates = new Smooth.NetworkStateList();
+    Smooth.NetworkStateList sendSmoothStates = new Smooth.NetworkStateList();
 
     List<AnimationMessage> animMessageList = null;
     List<AnimationParametersMessage> animParamList = null;
@@ -138,20 +138,20 @@ public class BatchSender
         continue;
 
       int id = connection.connectionId;
-      // TryGetValue overwrites smoothStates on each lookup, so no list from a previous connection
+      // TryGetValue overwrites smoothStateList on each lookup, so no list from a previous connection
       // is used.
-      if(smmothStates.TryGetValue(id, out smoothStates))
+      if(smoothStates.TryGetValue(id, out smoothStateList))
       {      
-        int smoothCount = smoothStates.Count;
+        int smoothCount = smoothStateList.Count;
         if (smoothCount > 0)
         {
-          sendSmmothStates.states = new Smooth.NetworkState[smoothCount];
+          sendSmoothStates.states = new Smooth.NetworkState[smoothCount];
           for (int j = 0; j < smoothCount; j++)
           {
-            sendSmmothStates.states[j] = smoothStates[j];
+            sendSmoothStates.states[j] = smoothStateList[j];
           }
 
-          connection.SendByChannel (Smooth.MsgType.SmoothSyncFromServerToBatch, sendSmmothStates, transformNetworkChannel);
+          connection.SendByChannel (Smooth.MsgType.SmoothSyncFromServerToBatch, sendSmoothStates, transformNetworkChannel);
         }
       }
 
@@ -212,7 +212,7 @@ public class BatchSender
       }
     }
     // Every queue is cleared after each send round, whether it was sent or not.
-    smmothStates.Clear();
+    smoothStates.Clear();
     animationMessages.Clear();
     animationParamMessages.Clear();
     animationTriggerMessages.Clear();

@@ -81,8 +81,7 @@ public class FlexibleJoystick : Joystick
 
     public void OnChangedJoystickMode()
     {
-        // Without a saved preference this defaults to 1, so fixed mode is the default.
-        isFixedJoystick = (PlayerPrefs.GetInt(StringConstants.IsFixedJoyStick, 1) == 1) ? true : false;
+        isFixedJoystick = (PlayerPrefs.GetInt(StringConstants.IsFixedJoyStick, (int)JoystickMode.Fixed) == (int)JoystickMode.Fixed) ? true : false;
         if (isFixedJoystick)
         {
             Active(orgBgPosition);

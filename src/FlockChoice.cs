@@ -53,7 +53,7 @@ public class FlockChoice : MonoBehaviour
         for (int i = 0; i < count; i++)
         {
             FlockInfo info = listMessage.flockInfos[i];
-            GameObject flockListItemObj = (GameObject)Instantiate(flockListItemPrefab, Vector3.zero, Quaternion.identity, scrollViewContent.transform);
+            GameObject flockListItemObj = Instantiate(flockListItemPrefab, Vector3.zero, Quaternion.identity, scrollViewContent.transform);
             FlockListItem flockListItem = flockListItemObj.GetComponent<FlockListItem>();
             flockListItem.SetItem(info, playerAnimalType);
             flockListItem.joinButton.onClick.AddListener(() =>

@@ -35,7 +35,7 @@ public class FlockListMessage : MessageBase
         flockInfos = new FlockInfo[targetTypeFlockCnt];
 
         int flockInfoIndex = 0;
-        int memIndex = 0;
+        int masterIndex = 0;
         foreach (KeyValuePair<int, Flock> pair in flocks)
         {
             var f = pair.Value;
@@ -65,9 +65,9 @@ public class FlockListMessage : MessageBase
 
                 if (m.playerInfo.isFlockMaster)
                 {
-                    fi.memberLevels[memIndex] = m.playerLevel;
-                    fi.memberSkinIndices[memIndex] = m.playerSkinIndex;
-                    fi.memberSkillTypes[memIndex] = sb.ToString();
+                    fi.memberLevels[masterIndex] = m.playerLevel;
+                    fi.memberSkinIndices[masterIndex] = m.playerSkinIndex;
+                    fi.memberSkillTypes[masterIndex] = sb.ToString();
                 }                
                 else
                 {

@@ -9,10 +9,10 @@ public class GameLiftPipeClient : MonoBehaviour
     public static GameLiftPipeClient instance;
     private string processId;
 
-    private string acceptCommad = "Accept";
-    private string removeCommad = "Remove";
-    private string terminateCommad = "Terminate";
-    private string healthCommad = "Health";
+    private string acceptCommand = "Accept";
+    private string removeCommand = "Remove";
+    private string terminateCommand = "Terminate";
+    private string healthCommand = "Health";
 
     private static float sendMessageTimeout = 5.0f;
     private static WaitForSeconds messageSendTryTerm = new WaitForSeconds(0.1f);
@@ -31,17 +31,17 @@ public class GameLiftPipeClient : MonoBehaviour
 
     public void AcceptPlayerSession(string playerSessionId)
     {
-        StartCoroutine(SendMessage(acceptCommad, playerSessionId));
+        StartCoroutine(SendMessage(acceptCommand, playerSessionId));
     }
 
     public void RemovePlayerSession(string playerSessionId)
     {
-        StartCoroutine(SendMessage(removeCommad, playerSessionId));
+        StartCoroutine(SendMessage(removeCommand, playerSessionId));
     }
 
     public void TerminateGameSession()
     {
-        StartCoroutine(SendMessage(terminateCommad, string.Empty));
+        StartCoroutine(SendMessage(terminateCommand, string.Empty));
     }
 
     private void Update()
@@ -49,7 +49,7 @@ public class GameLiftPipeClient : MonoBehaviour
         var elapsed = (DateTime.Now - lastHealthCheckTime).TotalSeconds;
         if (elapsed > healthCheckTerm)
         {
-            StartCoroutine(SendMessage(healthCommad, processId));
+            StartCoroutine(SendMessage(healthCommand, processId));
             lastHealthCheckTime = DateTime.Now;
         }
     }

@@ -35,7 +35,7 @@ public partial class GameMode : NetworkBehaviour
 	private System.DateTime lastGoldenRabbitGenTime = System.DateTime.Now;
 
 	private WaitForSeconds speedHackOutWait = new WaitForSeconds(10f);
-	private float tigerLomitSqrSpeed = 2360f;
+	private float tigerLimitSqrSpeed = 2360f;
 	private float wolfLimitSqrSpeed = 2820f;
 	private float bearLimitSqrSpeed = 1890f;
 
@@ -142,8 +142,8 @@ public partial class GameMode : NetworkBehaviour
 
 			// The int overload of Random.Range excludes its maximum, so the +1 makes the upper
 			// count inclusive.
-			Rallaren.NpcFlockInfo[] flockList = {new Rallaren.NpcFlockInfo{animalType = Rallaren.NpcAnimalType.Rabbit, areaRadius = 30f, levelRange = Rallaren.Constants.goldenRabbitLevelRange, maxNpcCount = Random.Range(Rallaren.Constants.goldenRabbitCountRange.x, Rallaren.Constants.goldenRabbitCountRange.y + 1)}};
-			goldenRabbitFlock = MakeNpcFlock(area, flockList, NpcFlockType.Defence, true);
+			Rallaren.NpcFlockInfo[] goldenRabbitFlockInfos = {new Rallaren.NpcFlockInfo{animalType = Rallaren.NpcAnimalType.Rabbit, areaRadius = 30f, levelRange = Rallaren.Constants.goldenRabbitLevelRange, maxNpcCount = Random.Range(Rallaren.Constants.goldenRabbitCountRange.x, Rallaren.Constants.goldenRabbitCountRange.y + 1)}};
+			goldenRabbitFlock = MakeNpcFlock(area, goldenRabbitFlockInfos, NpcFlockType.Defence, true);
 			lastGoldenRabbitGenTime = System.DateTime.Now;
 		}
 		
@@ -179,7 +179,7 @@ public partial class GameMode : NetworkBehaviour
 			switch (playerInfo.animalType)
 			{
 			case Rallaren.PlayerAnimalType.Tiger:
-				if (distCompare < tigerLomitSqrSpeed)
+				if (distCompare < tigerLimitSqrSpeed)
 				{
 					playerInfo.lastPosition2dForHackCheck = position2d;
 					continue;
@@ -460,14 +460,14 @@ public partial class GameMode : NetworkBehaviour
 		}
 			
 		// If the animal type has no matching case, playerPrefab stays null.
-		GameObject player = (GameObject)Instantiate (playerPrefab, pos, Quaternion.identity);
+		GameObject player = Instantiate (playerPrefab, pos, Quaternion.identity);
 
 		PlayerInfo info = player.GetComponent<PlayerInfo> ();
 		info.InitOnServer (animalType, nickName, skinIndex, skillTypes);
 
 		// The player object is added to the connection before OnPlayerCreated runs, so the RPC
 		// there has an owning client.
-		NetworkServer.AddPlayerForConnection (conn, player, (short)0);
+		NetworkServer.AddPlayerForConnection (conn, player, 0);
 
 		OnPlayerCreated (info);
 
@@ -483,22 +483,22 @@ public partial class GameMode : NetworkBehaviour
 
 	public void OnPlayerDestroyed (GameObject player)
 	{
-		PlayerInfo Info = player.GetComponent<PlayerInfo> ();
+		PlayerInfo info = player.GetComponent<PlayerInfo> ();
 
 		// A player who leaves while alive still drops meat scaled by their level, as if killed.
-		if (!Info.IsDead ())
+		if (!info.IsDead ())
 		{
-			Util.Get.GameModeOnServer ().OnAnimalDead (Info.transform.position, (int)(Info.level * Rallaren.Constants.playerBounsMeatDropRate));
+			Util.Get.GameModeOnServer ().OnAnimalDead (info.transform.position, (int)(info.level * Rallaren.Constants.playerBounsMeatDropRate));
 		}
 
-		Flock flock = flockList.FindFlock (Info.flockSerial);
+		Flock flock = flockList.FindFlock (info.flockSerial);
 		if (flock != null)
 		{
 			MemberDisconnectedMessage message = new MemberDisconnectedMessage () { member = player };
 			for (int i = 0, iMax = flock.members.Count; i < iMax; ++i)
 			{
 				FlockMember member = flock.members [i];
-				if (member.playerSerial == Info.serial)
+				if (member.playerSerial == info.serial)
 				{
 					// 나는 보내지 않는다.
 					continue;
@@ -514,9 +514,9 @@ public partial class GameMode : NetworkBehaviour
 			}
 		}
 
-		flockList.ExitPlayer (Info);
+		flockList.ExitPlayer (info);
 
-		this.players.Remove (Info);
+		this.players.Remove (info);
 
 		// The session ends as soon as the last player object is destroyed, without waiting for the
 		// empty-server counter in Update.
@@ -682,15 +682,15 @@ public partial class GameMode : NetworkBehaviour
 		}
 	}
 
-	NpcFlock MakeNpcFlock(GameObject area, Rallaren.NpcFlockInfo[] flockList, NpcFlockType flockType, bool isGoldenRabbit = false)
+	NpcFlock MakeNpcFlock(GameObject area, Rallaren.NpcFlockInfo[] npcFlockInfos, NpcFlockType flockType, bool isGoldenRabbit = false)
 	{
 		BoxCollider box = area.GetComponent<BoxCollider>();
 		GameObject packPrefab = (GameObject)Resources.Load(StringConstants.NpcFlock);
 		float stepX = box.bounds.max.x - box.bounds.min.x;
 		float stepZ = box.bounds.max.z - box.bounds.min.z;
-		for (int i = 0; i < flockList.Length; ++i)
+		for (int i = 0; i < npcFlockInfos.Length; ++i)
 		{
-			Rallaren.NpcFlockInfo info = flockList[i];
+			Rallaren.NpcFlockInfo info = npcFlockInfos[i];
 			
 			float posX = 0;
 			float posZ = 0;
@@ -709,7 +709,7 @@ public partial class GameMode : NetworkBehaviour
 			}
 			
 			// Herds are spawned at a height of 100.
-			GameObject gameObj = (GameObject)Instantiate(packPrefab, new Vector3(posX, 100f, posZ), Quaternion.identity);
+			GameObject gameObj = Instantiate(packPrefab, new Vector3(posX, 100f, posZ), Quaternion.identity);
 			
 			NpcFlock flock = gameObj.GetComponent<NpcFlock>();
 			flock.isGoldenRabbit = isGoldenRabbit;
@@ -839,7 +839,7 @@ public partial class GameMode : NetworkBehaviour
 			return false;
 		}
 
-		Vector3 myTrans = my.transform.position;
+		Vector3 myPosition = my.transform.position;
 		// This is a squared distance, so two herds closer than 106.25 units count as crossing.
 		float compareDist = 11289.0625f;
 		for (int i = 0, iMax = npcFlocks.Count; i < iMax; ++i)
@@ -849,7 +849,7 @@ public partial class GameMode : NetworkBehaviour
 			{
 				continue;
 			}
-			float sqrDist = (target.transform.position - myTrans).sqrMagnitude;
+			float sqrDist = (target.transform.position - myPosition).sqrMagnitude;
 			if (sqrDist < compareDist)
 			{
 				return true;

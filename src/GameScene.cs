@@ -45,7 +45,7 @@ public partial class GameScene : MonoBehaviour {
 
     GameObject circleMarkerPrefab;
     Vector3 circleMarkerPosition;
-    Quaternion circleMarkerRotatoin;
+    Quaternion circleMarkerRotation;
     GameObject pingArrowPrefab;
     Vector3 pingArrowPosition;
     Quaternion pingArrowRotation;
@@ -70,7 +70,7 @@ public partial class GameScene : MonoBehaviour {
         // 이펙트 프리팹
         circleMarkerPrefab = (GameObject)Resources.Load(StringConstants.UiCircleMarker);
         circleMarkerPosition = circleMarkerPrefab.transform.position;
-        circleMarkerRotatoin = circleMarkerPrefab.transform.rotation;
+        circleMarkerRotation = circleMarkerPrefab.transform.rotation;
 
         chatButtonPrefab = (GameObject)Resources.Load(StringConstants.UiChatButtons);
 
@@ -170,9 +170,9 @@ public partial class GameScene : MonoBehaviour {
     public void PopupAnimalChoice() {
         AttachDimmed(GameObjectCache.instance.mainCanvas);
         Instantiate(Resources.Load(StringConstants.UiAnimalChoice), GameObjectCache.instance.mainCanvas.transform);
-        // GameGuide 0 means the first-time guide has not been completed. It is set to 1 only at
-        // the end of the game-start guide chain in OnCreateLocalPlayer.
-        if(PlayerPrefs.GetInt(StringConstants.GameGuide) == 0) {
+        // GameGuide False means the first-time guide has not been completed. It is set to True only
+        // at the end of the game-start guide chain in OnCreateLocalPlayer.
+        if(PlayerPrefs.GetInt(StringConstants.GameGuide) == (int)BooleanType.False) {
             PopupMessageBox(gameObject, StringConstants.GetUserString("GuideAnimalSelect"), null, null, StringConstants.GetUserString("Guide"));
         }
         ChangeTipType(TipType.AnimalChoice);
@@ -202,7 +202,7 @@ public partial class GameScene : MonoBehaviour {
         AttachProgress(GameObjectCache.instance.mainCanvas);
         GetFlockList message = new GetFlockList() { animalType = animalType };
         MyNetworkManager.instance.client.Send((short)GameMsgType.GetFlockList, message);
-        if(PlayerPrefs.GetInt(StringConstants.GameGuide) == 0) {
+        if(PlayerPrefs.GetInt(StringConstants.GameGuide) == (int)BooleanType.False) {
             PopupMessageBox(gameObject, StringConstants.GetUserString("GuideFlockMake"),
                 delegate {
                     PopupMessageBox(gameObject, StringConstants.GetUserString("GuideFlockSelect"), null, null, StringConstants.GetUserString("Guide"));
@@ -253,10 +253,10 @@ public partial class GameScene : MonoBehaviour {
         // The start level is sent before NeedLevelDown is cleared. The flag is raised on quit or
         // on a long pause, and cleared here once a new player exists.
         PlayerInfo.local.CallCmdSetLevel(StartLevel());
-        PlayerPrefs.SetInt(StringConstants.NeedLevelDown, 0);
+        PlayerPrefs.SetInt(StringConstants.NeedLevelDown, (int)BooleanType.False);
 
         if(!StartGameBot.isBot) {
-            if(PlayerPrefs.GetInt(StringConstants.GameGuide) == 0) {
+            if(PlayerPrefs.GetInt(StringConstants.GameGuide) == (int)BooleanType.False) {
                 // The player stays unhitable for the whole guide. This is released after the last
                 // dialog, unless the level-jump popup is shown instead.
                 PlayerInfo.local.CallCmdSetUnhitableType(UnhitableType.UnhitableWithImage);
@@ -277,7 +277,7 @@ public partial class GameScene : MonoBehaviour {
                                                 else {
                                                     PlayerInfo.local.CallCmdSetUnhitableType(UnhitableType.Hitable);
                                                 }
-                                                PlayerPrefs.SetInt(StringConstants.GameGuide, 1);
+                                                PlayerPrefs.SetInt(StringConstants.GameGuide, (int)BooleanType.True);
                                             }, null, StringConstants.GetUserString("Guide"));
                                     }, null, StringConstants.GetUserString("Guide"));
                             }, null, StringConstants.GetUserString("Guide"));
@@ -340,7 +340,7 @@ public partial class GameScene : MonoBehaviour {
             if(!playerInfo.isLocalPlayer && playerInfo.flockSerial == flockSerial) {
                 continue;
             }
-            GameObject markerGo = LeanPool.Spawn(circleMarkerPrefab, circleMarkerPosition, circleMarkerRotatoin, pingTrans);
+            GameObject markerGo = LeanPool.Spawn(circleMarkerPrefab, circleMarkerPosition, circleMarkerRotation, pingTrans);
 
             PingType pingType = PingType.Attack;
             if(playerInfo.isLocalPlayer) {
@@ -353,7 +353,7 @@ public partial class GameScene : MonoBehaviour {
         List<GameObject> npcList = GameObjectCache.instance.GetObjectList(ObjectListType.Npc);
         int npcCount = npcList.Count;
         for(int i = 0; i < npcCount; i++) {
-            GameObject markerGo = LeanPool.Spawn(circleMarkerPrefab, circleMarkerPosition, circleMarkerRotatoin, pingTrans);
+            GameObject markerGo = LeanPool.Spawn(circleMarkerPrefab, circleMarkerPosition, circleMarkerRotation, pingTrans);
 
             markerGo.GetComponent<CircleMarker>().Setting(npcList[i], PingType.Attack);
         }
@@ -361,16 +361,15 @@ public partial class GameScene : MonoBehaviour {
         List<GameObject> meatList = GameObjectCache.instance.GetObjectList(ObjectListType.Meat);
         int meatCount = meatList.Count;
         for(int i = 0; i < meatCount; i++) {
-            GameObject meatGo = meatList[i];
-            GameObject markerGo = LeanPool.Spawn(circleMarkerPrefab, circleMarkerPosition, circleMarkerRotatoin, pingTrans);
+            GameObject markerGo = LeanPool.Spawn(circleMarkerPrefab, circleMarkerPosition, circleMarkerRotation, pingTrans);
 
-            markerGo.GetComponent<CircleMarker>().Setting(meatGo, PingType.Meat);
+            markerGo.GetComponent<CircleMarker>().Setting(meatList[i], PingType.Meat);
         }
 
         GameObject[] cavesGo = GameObjectCache.instance.caves;
         int cavesGoCount = cavesGo.Length;
         for(int i = 0; i < cavesGoCount; i++) {
-            GameObject go = LeanPool.Spawn(circleMarkerPrefab, circleMarkerPosition, circleMarkerRotatoin, pingTrans);
+            GameObject go = LeanPool.Spawn(circleMarkerPrefab, circleMarkerPosition, circleMarkerRotation, pingTrans);
 
             go.GetComponent<CircleMarker>().Setting(cavesGo[i], PingType.Cave);
         }
@@ -384,8 +383,7 @@ public partial class GameScene : MonoBehaviour {
         // the last child. DetachChildren then guarantees childCount is zero, so the next button
         // press shows markers again.
         for(int i = pingTrans.childCount - 1; i >= 0; i--) {
-            Transform t = pingTrans.GetChild(i);
-            LeanPool.Despawn(t.gameObject, 0);
+            LeanPool.Despawn(pingTrans.GetChild(i).gameObject, 0);
         }
         pingTrans.DetachChildren();
 
@@ -633,8 +631,8 @@ public partial class GameScene : MonoBehaviour {
         }
 
         List<GameObject> playerList = GameObjectCache.instance.GetObjectList(ObjectListType.Player);
-        int count2 = playerList.Count;
-        for(int i = 0; i < count2; i++) {
+        int playerCount = playerList.Count;
+        for(int i = 0; i < playerCount; i++) {
             PlayerInfo player = playerList[i].GetComponent<PlayerInfo>();
             for(int j = 0; j < count; j++) {
                 if(player.serial == message.targetPlayerSerials[j]) {
@@ -697,7 +695,7 @@ public partial class GameScene : MonoBehaviour {
 
     void OnApplicationQuit() {
         // Leaving the app mid-game flags a level-down before the exit.
-        PlayerPrefs.SetInt(StringConstants.NeedLevelDown, 1);
+        PlayerPrefs.SetInt(StringConstants.NeedLevelDown, (int)BooleanType.True);
         ExitGame(false);
     }
 
@@ -708,14 +706,14 @@ public partial class GameScene : MonoBehaviour {
         }
 
         if(pause) {
-            PlayerPrefs.SetInt(StringConstants.NeedLevelDown, 1);
+            PlayerPrefs.SetInt(StringConstants.NeedLevelDown, (int)BooleanType.True);
             lastPauseTime = DateTime.Now;
         }
         else {
             // A resume within 10 seconds of the pause clears the flag. For example, 8 seconds away
             // means no level-down; 15 seconds away leaves it set.
             if((DateTime.Now - lastPauseTime).TotalSeconds < 10) {
-                PlayerPrefs.SetInt(StringConstants.NeedLevelDown, 0);
+                PlayerPrefs.SetInt(StringConstants.NeedLevelDown, (int)BooleanType.False);
             }
         }
     }

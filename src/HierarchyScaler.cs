@@ -113,19 +113,19 @@ public class HierarchyScaler
 
     private void SaveBoneScale(XmlDocument xmlDoc, Transform bone, XmlNode root)
     {
-        var m = xmlDoc.CreateNode(XmlNodeType.Element, bone.name.Replace(" ", string.Empty), string.Empty);
-        root.AppendChild(m);
+        var boneNode = xmlDoc.CreateNode(XmlNodeType.Element, bone.name.Replace(" ", string.Empty), string.Empty);
+        root.AppendChild(boneNode);
 
         for (int i = 0, iEnd = bone.childCount; i < iEnd; i++)
         {
             var child = bone.GetChild(i);
-            SaveBoneScale(xmlDoc, child, m);
+            SaveBoneScale(xmlDoc, child, boneNode);
         }
 
         var elem = xmlDoc.CreateElement(StringConstants.Scale);
         elem.InnerText = bone.localScale.ToString("G9");
 
-        m.AppendChild(elem);
+        boneNode.AppendChild(elem);
     }
 
     public void ApplyScale(Transform targetTrans, float lerpRate_)
@@ -169,21 +169,21 @@ public class HierarchyScaler
 
     private void SetBoneScaleNotCache(Transform bone, XmlNode root1, XmlNode root2)
     {
-        var n = bone.name.Replace(StringConstants.Space, string.Empty);
-        var tempNode1 = root1.SelectSingleNode(n);
-        var tempNode2 = root2.SelectSingleNode(n);
+        var boneName = bone.name.Replace(StringConstants.Space, string.Empty);
+        var boneNode1 = root1.SelectSingleNode(boneName);
+        var boneNode2 = root2.SelectSingleNode(boneName);
 
-        if (tempNode1 == null || tempNode2 == null)
+        if (boneNode1 == null || boneNode2 == null)
             return;
 
         for (int i = 0, iEnd = bone.childCount; i < iEnd; i++)
         {
             var child = bone.GetChild(i);
-            SetBoneScaleNotCache(child, tempNode1, tempNode2);
+            SetBoneScaleNotCache(child, boneNode1, boneNode2);
         }
 
-        var scale0 = Util.Calc.StringToVector3(tempNode1.SelectSingleNode(StringConstants.Scale).InnerText);
-        var scale1 = Util.Calc.StringToVector3(tempNode2.SelectSingleNode(StringConstants.Scale).InnerText);
+        var scale0 = Util.Calc.StringToVector3(boneNode1.SelectSingleNode(StringConstants.Scale).InnerText);
+        var scale1 = Util.Calc.StringToVector3(boneNode2.SelectSingleNode(StringConstants.Scale).InnerText);
 
         if (scale0 == scale1)
             return;

@@ -101,18 +101,18 @@ public partial class MainMenuScene : MonoBehaviour {
     int lang = 0;
     switch (Application.systemLanguage) {
       case SystemLanguage.Korean:
-        lang = 1;  // 한국어
+        lang = (int)Language.Korean;  // 한국어
         break;
       case SystemLanguage.Japanese:
-        lang = 2;  // 일본어
+        lang = (int)Language.Japanese;  // 일본어
         break;
       case SystemLanguage.ChineseSimplified:
       case SystemLanguage.ChineseTraditional:
       case SystemLanguage.Chinese:
-        lang = 3;  // 중국어
+        lang = (int)Language.Chinese;  // 중국어
         break;
       default:
-        lang = 0;  // 영어
+        lang = (int)Language.English;  // 영어
         break;
     }
     PlayerPrefs.SetInt(StringConstants.Language, lang);
@@ -162,7 +162,7 @@ public partial class MainMenuScene : MonoBehaviour {
     if (Debug.isDebugBuild) {
       MyNetworkManager.instance.nickName = nickName;
       MyNetworkManager.instance.playerSessionId = Random.Range(0, int.MaxValue).ToString();
-      MyNetworkManager.instance.StartClient((MatchInfo)null, Get.NetworkConnectionConfig(false));
+      MyNetworkManager.instance.StartClient(null, Get.NetworkConnectionConfig(false));
     } else {
       GetComponent<StartGameClient>().StartConnection(nickName);
     }

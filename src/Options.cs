@@ -278,7 +278,7 @@ public partial class Options : MonoBehaviour {
         PlayerPrefs.SetFloat(StringConstants.SoundVolume, soundVolumeSlider.value);
 
         AudioManager2.instance.OnClickedSliderChange();
-        AudioManager2.instance.OnChangedOptionSoundVolum();
+        AudioManager2.instance.OnChangedOptionSoundVolume();
     }
 
 
