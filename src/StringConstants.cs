@@ -130,7 +130,7 @@ public static class StringConstants
 			userStrings = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(table.text);
 		}
 
-		string language = ((global::Language)PlayerPrefs.GetInt(Language, 0)).ToString();
+		string language = ((global::Language)PlayerPrefs.GetInt(Language, (int)global::Language.English)).ToString();
 		Dictionary<string, string> texts;
 		string text;
 		if (userStrings.TryGetValue(key, out texts) && texts.TryGetValue(language, out text))

@@ -427,10 +427,10 @@ namespace Util
         public static int StartLevel()
         {
             int         exLevel     = PlayerPrefs.GetInt(StringConstants.LastLevel, 1);
-            int         needLevelDown = PlayerPrefs.GetInt(StringConstants.NeedLevelDown, 0);
+            int         needLevelDown = PlayerPrefs.GetInt(StringConstants.NeedLevelDown, (int)BooleanType.False);
             // The level drops by 10 only when the flag is set and the saved level is above 10.
             // Level 15 becomes 5, and level 10 stays 10.
-            if (needLevelDown == 1 && exLevel > 10)
+            if (needLevelDown == (int)BooleanType.True && exLevel > 10)
             {
                 exLevel -= 10;
             }
